@@ -1,0 +1,19 @@
+namespace ATMega
+{
+    /// <summary>
+    /// Raises one tick for every running pulse.
+    /// </summary>
+    class IOClock : AbstractClock
+    {
+        public event Tick tickEvent;
+
+        public override void runningPulse()
+        {
+            // With no subscribers, the pulse is dropped.
+            if (this.tickEvent != null)
+            {
+                tickEvent();
+            }
+        }
+    }
+}

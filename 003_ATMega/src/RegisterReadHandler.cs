@@ -1,0 +1,7 @@
+namespace ATMega
+{
+    /// <summary>
+    /// Callback supplying the byte returned when emulated code reads the register.
+    /// </summary>
+    public delegate byte RegisterReadHandler();
+}

@@ -1,0 +1,80 @@
+using emulare;
+using System.Windows.Forms;
+
+namespace ATMega
+{
+	/// <summary>
+	/// Holds the restart-cause flags of the MCU status register and exposes them as individual bits
+	/// of register 85 through read and write handlers.
+	/// </summary>
+	class ResetSource : AVRDevice
+	{
+		/// <summary>
+		/// Backing byte for the three flags; every handler reads or changes only its own bit here,
+		/// so the other bits stay untouched.
+		/// </summary>
+		private byte MCUSR;
+
+		#region MCU status register
+		/// <summary>
+		/// Bit positions within MCUSR: brown-out is bit 2, external pin bit 1, power-on bit 0.
+		/// </summary>
+		private const int BORF = 2;
+		private const int EXTRF = 1;
+		private const int PORF = 0;
+		#endregion
+
+		public ResetSource(DeviceManager deviceManager, RegisterFile file , ClockSource clockSource)
+		{
+			this.deviceManager = deviceManager;
+
+			file.getRegister(85).registerBitReadHandler(BORF, new RegisterBitReadHandler(this.ReadBorf));
+			file.getRegister(85).registerBitWriteHandler(BORF, new RegisterBitWriteHandler(this.WriteBorf));
+
+            file.getRegister(85).registerBitReadHandler(EXTRF, new RegisterBitReadHandler(this.ReadEXTRF));
+			file.getRegister(85).registerBitWriteHandler(EXTRF, new RegisterBitWriteHandler(this.WriteEXTRF));
+
+			file.getRegister(85).registerBitReadHandler(PORF, new RegisterBitReadHandler(this.ReadPORF));
+			file.getRegister(85).registerBitWriteHandler(PORF, new RegisterBitWriteHandler(this.WritePORF));
+		}
+
+		public override void Reset()
+		{
+			// A device reset clears all three flags at once, so no restart cause survives a
+			// DeviceManager.Reset.
+			this.MCUSR = 0;
+		}
+
+		#region Register methods
+		private bool ReadBorf()
+		{
+			return BitField.Get(MCUSR, BORF);
+		}
+
+		private void WriteBorf(bool value)
+		{
+			BitField.Set(ref MCUSR, BORF, value);
+		}
+
+		private bool ReadEXTRF()
+		{
+			return BitField.Get(MCUSR, EXTRF);
+		}
+
+		private void WriteEXTRF(bool value)
+		{
+			BitField.Set(ref MCUSR, EXTRF, value);
+		}
+
+		private bool ReadPORF()
+		{
+			return BitField.Get(MCUSR, PORF);
+		}
+
+		private void WritePORF(bool value)
+		{
+			BitField.Set(ref MCUSR, PORF, value);
+		}
+		#endregion
+	}
+}
