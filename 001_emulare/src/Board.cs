@@ -173,6 +173,18 @@ namespace emulare
 			}
 		}
 		
+		/// <summary>
+		/// Disposes every part and empties the board.
+		/// </summary>
+		public void DisposeComponents()
+		{
+			foreach(BoardComponent bc in components)
+			{
+				bc.component.Dispose();
+			}
+			components.Clear();
+		}
+
 		public void Tick()
 		{
 			foreach(BoardComponent bc in components)
@@ -567,7 +579,20 @@ namespace emulare
 					diag.AddLine(l);
 				}
 				else
-					diag.Connect2Objects(l.FirstSegment.p1, l.LastSegment.p2, bcObject1.diagobject, bcObject2.diagobject);
+				{
+					// The saved path no longer meets the pins: route a new one between them.
+					l.segments.Clear();
+					LineSegment ls = new LineSegment();
+					ls.p1 = originPoint1;
+					ls.p2 = new Point(originPoint1.X, originPoint2.Y);
+					l.Add(ls);
+					ls.p1 = ls.p2;
+					ls.p2 = originPoint2;
+					l.Add(ls);
+					l.connectedObject1 = bcObject1.diagobject;
+					l.connectedObject2 = bcObject2.diagobject;
+					diag.AddLine(l);
+				}
 			}
 		}
 

@@ -24,6 +24,7 @@ namespace emulare
 					temp += abspath[p];
 			}
 			abspath = temp ;
+			basepath = basepath.Replace('/', '\\');
 			if(abspath!="")
 			{
 				try

@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Xml;
+using emulare;
+using SimpleDiag;
+using Xunit;
+
+namespace Tests
+{
+	public class HostTests
+	{
+		static Line Line(DiagramObject from, int pin1, DiagramObject to, int pin2)
+		{
+			Line line = new Line();
+			LineSegment segment = new LineSegment();
+			segment.p1 = new System.Drawing.Point(from.Origin.X + from.SnapPoints[pin1].X, from.Origin.Y + from.SnapPoints[pin1].Y);
+			segment.p2 = new System.Drawing.Point(to.Origin.X + to.SnapPoints[pin2].X, to.Origin.Y + to.SnapPoints[pin2].Y);
+			line.Add(segment);
+			line.connectedObject1 = from;
+			line.connectedObject2 = to;
+			return line;
+		}
+
+		static string Wires(string file)
+		{
+			XmlDocument xml = new XmlDocument();
+			xml.Load(file);
+			string wires = "";
+			foreach (XmlNode wire in xml.SelectNodes("/board/wires/wire"))
+				wires += wire["object1"].InnerText + wire["pinName1"].InnerText + "-" + wire["object2"].InnerText + wire["pinName2"].InnerText + ";";
+			return wires;
+		}
+
+		static string Resaved(Board board, SimpleDiag.SimpleDiag diag)
+		{
+			string file = Path.GetTempFileName();
+			board.SaveBoard(file, diag);
+			string wires = Wires(file);
+			File.Delete(file);
+			return wires;
+		}
+
+		[Fact]
+		public void SavedBoardOpensWithItsPartsAndWires()
+		{
+			Board board = new Board();
+			SimpleDiag.SimpleDiag diag = new SimpleDiag.SimpleDiag();
+			DiagramObject vcc = Bench.Place(board, Bench.Create("VCC"), 20, 40);
+			DiagramObject led = Bench.Place(board, Bench.Create("Led"), 200, 40);
+			diag.AddObject(vcc);
+			diag.AddObject(led);
+			Bench.Wire(board, vcc, 0, led, 0);
+			diag.AddLine(Line(vcc, 0, led, 0));
+			string file = Path.GetTempFileName();
+			board.SaveBoard(file, diag);
+
+			Board loaded = new Board();
+			SimpleDiag.SimpleDiag loadedDiag = new SimpleDiag.SimpleDiag();
+			loaded.LoadBoard(file, loadedDiag);
+			Assert.True(loadedDiag.HasObjectWitText(vcc.Text));
+			Assert.True(loadedDiag.HasObjectWitText(led.Text));
+			Assert.Equal("0Vcc-1+;", Wires(file));
+			Assert.Equal(Wires(file), Resaved(loaded, loadedDiag));
+
+			// A part moved in the file no longer meets its saved line: a new path is routed.
+			XmlDocument xml = new XmlDocument();
+			xml.Load(file);
+			xml.SelectSingleNode("/board/components/component[2]/position/x").InnerText = "300";
+			xml.Save(file);
+			Board moved = new Board();
+			SimpleDiag.SimpleDiag movedDiag = new SimpleDiag.SimpleDiag();
+			moved.LoadBoard(file, movedDiag);
+			Assert.Equal(Wires(file), Resaved(moved, movedDiag));
+			File.Delete(file);
+		}
+
+		[Fact]
+		public void BrokenBoardFilesThrowTheirOwnErrors()
+		{
+			string file = Path.GetTempFileName();
+			File.WriteAllText(file, "<board><doc-version>0.2</doc-version></board>");
+			Assert.Throws<InvalidXMLException>(() => new Board().LoadBoard(file, new SimpleDiag.SimpleDiag()));
+			File.WriteAllText(file, "<board><doc-version>0.1</doc-version><components><component><name>x</name><dll>Missing.dll</dll><title>NoSuchPart</title><version>1</version></component></components></board>");
+			Assert.ThrowsAny<Exception>(() => new Board().LoadBoard(file, new SimpleDiag.SimpleDiag()));
+			File.Delete(file);
+		}
+
+		[Fact]
+		public void LibraryListOutsideTheProgramFolderLoadsAgain()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "emulare-libs");
+			Directory.CreateDirectory(folder);
+			string dll = Path.Combine(folder, "BasicComponents.dll");
+			File.Copy(typeof(BasicComponents.Led).Assembly.Location, dll, true);
+
+			Components.Instance().Add(dll);
+			Components.Instance().SaveList();
+			Components.Instance().LoadList();
+
+			Assert.Single(Components.Instance().GetDLLs());
+			string loaded = Components.Instance().GetDLLs()[0];
+			Assert.True(File.Exists(loaded), loaded);
+			Assert.Equal("Basic Components", Components.Instance().GetInfo(loaded).title);
+			Assert.Contains("Led", Components.Instance().GetTitles());
+			Assert.Equal("Power", Components.Instance().GetCategory("VCC"));
+
+			Components.Instance().Remove(loaded);
+			Components.Instance().SaveList();
+			Components.Instance().LoadList();
+			Assert.Empty(Components.Instance().GetDLLs());
+		}
+	}
+}

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Drawing;
+using emulare;
+using SimpleDiag;
+
+namespace Tests
+{
+	/// <summary>
+	/// A bare part with named pins and no image, so the core draws it with DefaultDrawings.
+	/// </summary>
+	public class Probe : ElectronicComponent
+	{
+		public Probe(params string[] names)
+		{
+			PinCollection = new List<Pin>();
+			foreach (string name in names)
+				PinCollection.Add(new Pin { Name = name });
+		}
+
+		public override void ShowDialog()
+		{
+		}
+	}
+
+	/// <summary>
+	/// Places parts and wires their pins the way the host window does.
+	/// </summary>
+	public static class Bench
+	{
+		public static DiagramObject Place(Board board, IElectronicComponent component, int x = 0, int y = 0)
+		{
+			DiagramObject dobject = new DiagramObject();
+			dobject.Text = component.GetTitle() + x + "_" + y;
+			dobject.Dimensions = component.GetSize();
+			dobject.Origin = new Point(x, y);
+			dobject.Painter = component.GetPainter();
+			dobject.SnapPoints = component.GetSnapPoints();
+			board.AddComponent(component, dobject);
+			return dobject;
+		}
+
+		public static void Wire(Board board, DiagramObject object1, int pin1, DiagramObject object2, int pin2)
+		{
+			board.ConnectPins(object1, object1.SnapPoints[pin1], object2, object2.SnapPoints[pin2]);
+		}
+
+		public static IElectronicComponent Create(string title)
+		{
+			if (!Components.Instance().HasComponent(title))
+				Components.Instance().Add(typeof(BasicComponents.Led).Assembly.Location);
+			return Components.Instance().CreateInstance(title);
+		}
+	}
+}
