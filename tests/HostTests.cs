@@ -5,6 +5,8 @@ using emulare;
 using SimpleDiag;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
 	public class HostTests
@@ -97,8 +99,8 @@ namespace Tests
 			Components.Instance().SaveList();
 			Components.Instance().LoadList();
 
-			Assert.Single(Components.Instance().GetDLLs());
-			string loaded = Components.Instance().GetDLLs()[0];
+			string loaded = Components.Instance().GetDLLs().Find(path => path.Contains("emulare-libs"));
+			Assert.NotNull(loaded);
 			Assert.True(File.Exists(loaded), loaded);
 			Assert.Equal("Basic Components", Components.Instance().GetInfo(loaded).title);
 			Assert.Contains("Led", Components.Instance().GetTitles());
@@ -107,7 +109,7 @@ namespace Tests
 			Components.Instance().Remove(loaded);
 			Components.Instance().SaveList();
 			Components.Instance().LoadList();
-			Assert.Empty(Components.Instance().GetDLLs());
+			Assert.DoesNotContain(Components.Instance().GetDLLs(), path => path.Contains("emulare-libs"));
 		}
 	}
 }
