@@ -44,10 +44,13 @@ namespace Tests
 			board.ConnectPins(object1, object1.SnapPoints[pin1], object2, object2.SnapPoints[pin2]);
 		}
 
+		static readonly System.Type[] Libraries = { typeof(BasicComponents.Led), typeof(HD44780Lcd.HD44780Lcd) };
+
 		public static IElectronicComponent Create(string title)
 		{
 			if (!Components.Instance().HasComponent(title))
-				Components.Instance().Add(typeof(BasicComponents.Led).Assembly.Location);
+				foreach (System.Type library in Libraries)
+					Components.Instance().Add(library.Assembly.Location);
 			return Components.Instance().CreateInstance(title);
 		}
 	}

@@ -5,10 +5,11 @@ using System.IO;
 
 using emulare;
 using HD44780Lcd.Display;
+using HD44780Lcd.Controller;
 
 
 namespace HD44780Lcd {
-    public class HD44780Lcd : ElectronicComponent {        
+    public partial class HD44780Lcd : ElectronicComponent {        
         private HD44780Pins pins = new HD44780Pins();
         private List<Point> snapPoints = new List<Point>();
         
@@ -27,13 +28,22 @@ namespace HD44780Lcd {
             this.snapPoints.Add(new Point(62, 89));
             this.snapPoints.Add(new Point(72, 89));
             this.snapPoints.Add(new Point(82, 89));
+
+            // The screen, its window and the decoding chain are built once for the part's life.
+            OnRegister();
+            new HD44780LcdController(new CharacterLcdController(screen), pins);
+        }
+
+        public override void Dispose() {
+            OnUnregister();
         }
 
         /// <summary>
-        /// Each call opens a new window that shares the same pin set.
+        /// Shows the part's one window, which keeps what was written while it was hidden.
         /// </summary>
         public override void ShowDialog() {
-            new global::HD44780Lcd.Display.CharacterLcd(pins).Show();
+            displayForm.Show();
+            displayForm.Activate();
         }
         
         public override List<Pin> GetPins() {

@@ -1,36 +1,28 @@
-using emulare_core.API;
+using HD44780Lcd.Display;
 using HD44780Lcd.Display.Components;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace HD44780Lcd
 {
     /// <summary>
-    /// Emulated character LCD device: it owns the drawing control and an optional separate window,
-    /// and keeps the pin mapping tables used while the device runs.
+    /// Emulated character LCD device: it owns the drawing control and its window, and offers the
+    /// LCD's settings as properties.
     /// </summary>
-    public class HD44780Lcd : Device
+    public partial class HD44780Lcd : INotifyPropertyChanged
     {
         // LCD Display stuff
         private CharacterLcdDisplay screen;
         private HD44780LcdDisplayForm displayForm;
         private bool useExternalDisplay;
 
-        // gpio translation matrix.
-        private byte[] gpioTranslated;
-        private byte[] gpioCopy;
+        public event PropertyChangedEventHandler PropertyChanged;
 
-        // gpio mapping. we retrieve these during device start up.
-        private byte[] rs;
-        private byte[] rw;
-        private byte[] e;
-        private byte[][] d;
-        private byte[] enabledDataBits;
-
-        /// <summary>
-        /// The three strings go to the Device base and are passed through unchanged.
-        /// </summary>
-        public HD44780Lcd() : base("hd44780_lcd", "console_text", "Text based LCD driver") { }
+        private void NotifyPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+        }
 
         [Category("HD44780"), Description("Set whether to use provided LCD, or show in a native Windows Form"), DisplayName("Use External Display")]
         public bool UseExternalDisplay
@@ -136,9 +128,9 @@ namespace HD44780Lcd
 
         /// <summary>
         /// Hands over the drawing control only when it is shown inside the host. Otherwise it
-        /// returns null, and the control is shown in its own window instead (see OnStart).
+        /// returns null; the part's own window shows it either way (see ShowDialog).
         /// </summary>
-        public override Panel GetDisplayableDevice()
+        public UserControl GetDisplayableDevice()
         {
             if (UseExternalDisplay)
             {
@@ -147,15 +139,11 @@ namespace HD44780Lcd
             return null;
         }
 
-        public override void OnSave()
-        {
-        }
-
         /// <summary>
         /// Order matters here. The screen must exist before the form is built around it, and before
         /// UseExternalDisplay is set, because the colour and size properties read from it.
         /// </summary>
-        public override void OnRegister()
+        public void OnRegister()
         {
             screen = new CharacterLcdDisplay();
 
@@ -176,38 +164,10 @@ namespace HD44780Lcd
         }
 
         /// <summary>
-        /// ProcessProperties runs first, so that any configured values are in place before the
-        /// buffers are sized from gpio.
-        /// </summary>
-        public override void OnStart()
-        {
-            ProcessProperties();
-
-            // Both buffers match the gpio length. They are reallocated on every start, so their
-            // contents never carry over from one run to the next.
-            gpioCopy = new byte[gpio.Length];
-            gpioTranslated = new byte[gpio.Length];
-            // One slot for each of the eight data lines.
-            enabledDataBits = new byte[8];
-
-            // The separate window is shown only when the screen is not shown inside the host.
-            // OnStop hides it under the same condition.
-            if(!UseExternalDisplay) displayForm.Show();
-        }
-
-        /// <summary>
-        /// Hides the window without disposing it, so a later OnStart can show the same form again.
-        /// </summary>
-        public override void OnStop()
-        {
-            if (!UseExternalDisplay) displayForm.Hide();
-        }
-
-        /// <summary>
         /// Both objects can still be null if OnRegister never ran. The form is closed before it is
         /// disposed.
         /// </summary>
-        public override void OnUnregister()
+        public void OnUnregister()
         {
             if (displayForm != null)
             {
