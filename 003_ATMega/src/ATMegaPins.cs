@@ -247,6 +247,14 @@ namespace ATMega
         /// <summary>
         /// Returns the live list, not a copy, so callers can alter the pins directly.
         /// </summary>
+        /// <summary>
+        /// Adds a handler for a pin's level changes; several handlers on one pin all run.
+        /// </summary>
+        public void AddHandler(Pins pin, Change handler)
+        {
+            changeHandlers[(int)pin - 1] += handler;
+        }
+
         public List<Pin> GetList()
         {
             return pins;

@@ -172,7 +172,7 @@ namespace ATMega {
 
                     // Clearing the global flag keeps further interrupts out until the handler
                     // returns.
-                    BitField.Clear(ref statusRegister.flag, (int)StatusRegister.Bits.G);
+                    BitField.Clear(ref statusRegister.flag, (int)StatusRegister.Flags.INTERRUPT);
                     controller.ClearPending(vector);
                     inInterruptHandling = false;
 
@@ -221,6 +221,9 @@ namespace ATMega {
 
         public override void Reset()
         {
+            // A reset drops an instruction or interrupt still in progress.
+            ticks = 0;
+            inInterruptHandling = false;
             bootStart = ProgramMemory.GetBootStart();
             if (FuseBits.IsFuseProgrammed(FuseBits.Bits.BOOTRST))
             {

@@ -32,19 +32,20 @@ namespace ATMega
 
         public override void Do(out ushort PC)
         {
-            // Ri keeps the old Rd, because the flag formulas below need the operand's bits after
-            // R[d] has been overwritten.
+            // Ri and Rk keep the old Rd and Rr, because the flag formulas below need the
+            // operands' bits after R[d] has been overwritten, also when r == d.
             Ri.content = R[d];
-            R[d] = (byte)(R[d] - R[r]);
+            Rk.content = R[r];
+            R[d] = (byte)(R[d] - Rk.content);
 
             // From here on Rb[d] reads the result, not the old Rd. For example, 0x10 - 0x01 = 0x0F
             // borrows from bit 3 and sets H.
-            H = (!Ri[3] && Rb[r][3]) || (Rb[r][3] && Rb[d][3]) || (Rb[d][3] && !Ri[3]);
+            H = (!Ri[3] && Rk[3]) || (Rk[3] && Rb[d][3]) || (Rb[d][3] && !Ri[3]);
             N = Rb[d][7];
             Z = R[d] == 0;
 
-            V = (Ri[7] && !Rb[r][7] && !Rb[d][7]) || (!Ri[7] && Rb[r][7] && Rb[d][7]);
-            C = (!Ri[7] && Rb[r][7]) || (Rb[r][7] && Rb[d][7]) || (Rb[d][7] && !Ri[7]);
+            V = (Ri[7] && !Rk[7] && !Rb[d][7]) || (!Ri[7] && Rk[7] && Rb[d][7]);
+            C = (!Ri[7] && Rk[7]) || (Rk[7] && Rb[d][7]) || (Rb[d][7] && !Ri[7]);
             S = N ^ V;
 
             PC = this.PC;

@@ -239,12 +239,12 @@ namespace ATMega
             // The low 12 bits hold the two's-complement offset; bit 11 is its sign.
             UInt16 temp = emulare.OpCode.Extract(instruction, 0x0FFF);
 
-            // When bit 11 is set, the magnitude is taken as the two's complement of the 11 low
-            // bits and negated. Example: temp = 0xFFE gives ((~0xFFE + 1) & 0x7FF) = 2, so k1 =
+            // When bit 11 is set, the magnitude is taken as the two's complement of the 12 low
+            // bits and negated. Example: temp = 0xFFE gives ((~0xFFE + 1) & 0xFFF) = 2, so k1 =
             // -2.
             if (emulare.BitField.Get(temp, 11))
             {
-                k1 = (short)-(UInt16)((~temp + 1) & 0x7FF);
+                k1 = (short)-(UInt16)((~temp + 1) & 0xFFF);
             }
             else
             {
@@ -440,7 +440,7 @@ namespace ATMega
             // to itself (PC + (-1) + 1 = PC).
             if (emulare.BitField.Get(temp, 11))
             {
-                k1 = (short)-(UInt16)((~temp + 1) & 0x7FF);
+                k1 = (short)-(UInt16)((~temp + 1) & 0xFFF);
             }
             else
             {

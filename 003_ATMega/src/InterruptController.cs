@@ -219,6 +219,22 @@ namespace ATMega
             return InterruptController.InterruptVectors.NONE;
         }
 
+        /// <summary>
+        /// Sets the clearer that resets a vector's flag when its interrupt is entered.
+        /// </summary>
+        public void setIntVecClearer(InterruptVectors vector, Clearer clearer)
+        {
+            FlagClearers[GetPendingIndex(vector)] = clearer;
+        }
+
+        /// <summary>
+        /// Sets the ender that runs when the vector's handler returns with RETI.
+        /// </summary>
+        public void setIntVecEnder(InterruptVectors vector, Ender ender)
+        {
+            enders[GetPendingIndex(vector)] = ender;
+        }
+
         public bool HasPending(InterruptVectors vector)
         {
             return pending[GetPendingIndex(vector)];

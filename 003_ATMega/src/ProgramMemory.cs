@@ -79,9 +79,10 @@ namespace ATMega
             s = f.OpenRead();
 
             BinaryReader strm = new BinaryReader(s);
-            // The array is replaced with one the size of the file, so a short file shrinks memory
-            // and a long one grows it past MEMORY_SIZE.
-            Memory = strm.ReadBytes((int)size);
+            // The image is copied into the erased memory, so a short file leaves the rest 0xFF.
+            byte[] image = strm.ReadBytes((int)Math.Min(size, MEMORY_SIZE));
+            for (int i = 0; i < MEMORY_SIZE; i++)
+                Memory[i] = i < image.Length ? image[i] : (byte)0xFF;
 
             s.Close();
             s.Dispose();        

@@ -86,7 +86,8 @@ namespace ATMega
 				}
 				else if(isInterruptFlagRegister)
 				{
-					byte newVal = 0;
+					// Writing 1 clears that flag; the other flags keep their value.
+					byte newVal = readHandler != null ? readHandler() : (byte)0;
 					byte mask = (byte)((byte)value & writeMask);
 					for(int i = 0; i < 8; i++)
 					{

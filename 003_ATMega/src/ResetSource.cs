@@ -28,14 +28,14 @@ namespace ATMega
 		{
 			this.deviceManager = deviceManager;
 
-			file.getRegister(85).registerBitReadHandler(BORF, new RegisterBitReadHandler(this.ReadBorf));
-			file.getRegister(85).registerBitWriteHandler(BORF, new RegisterBitWriteHandler(this.WriteBorf));
+			file.getRegister(85).registerBitReadHandler(BORF, new RegisterBitReadHandler1(this.ReadBorf));
+			file.getRegister(85).registerBitWriteHandler(BORF, new RegisterBitWriteHandler1(this.WriteBorf));
 
-            file.getRegister(85).registerBitReadHandler(EXTRF, new RegisterBitReadHandler(this.ReadEXTRF));
-			file.getRegister(85).registerBitWriteHandler(EXTRF, new RegisterBitWriteHandler(this.WriteEXTRF));
+            file.getRegister(85).registerBitReadHandler(EXTRF, new RegisterBitReadHandler1(this.ReadEXTRF));
+			file.getRegister(85).registerBitWriteHandler(EXTRF, new RegisterBitWriteHandler1(this.WriteEXTRF));
 
-			file.getRegister(85).registerBitReadHandler(PORF, new RegisterBitReadHandler(this.ReadPORF));
-			file.getRegister(85).registerBitWriteHandler(PORF, new RegisterBitWriteHandler(this.WritePORF));
+			file.getRegister(85).registerBitReadHandler(PORF, new RegisterBitReadHandler1(this.ReadPORF));
+			file.getRegister(85).registerBitWriteHandler(PORF, new RegisterBitWriteHandler1(this.WritePORF));
 		}
 
 		public override void Reset()

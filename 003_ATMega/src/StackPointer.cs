@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Runtime.Remoting.Lifetime;
-using Emulator;
 
 using Timer=System.Windows.Forms.Timer;
 using ArrayList=System.Collections.ArrayList;

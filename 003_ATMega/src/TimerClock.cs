@@ -7,7 +7,7 @@ namespace ATMega
     /// Timer/counter 1 driven by the I/O clock, by edges on PD4, or by TimerTick calls. The 16-bit
     /// registers are reached through byte halves sharing one TEMP latch.
     /// </summary>
-    class TimerClock : ClockedAVRDevice
+    class TimerClock1 : ClockedAVRDevice
     {
         public enum WGMode
         {
@@ -77,7 +77,7 @@ namespace ATMega
         internal bool TCNTBlocked { get; private set; }
         private int sameCounter = 4;
         private PowerLevel currentPinExpectation;
-        public TimerClock(DeviceManager deviceManager, RegisterFile f, ClockSource clockSource, ATMegaPins pins)
+        public TimerClock1(DeviceManager deviceManager, RegisterFile f, ClockSource clockSource, ATMegaPins pins)
         {
             this.deviceManager = deviceManager;
             this.pins = pins;

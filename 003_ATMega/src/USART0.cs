@@ -199,6 +199,8 @@ namespace ATMega
 			
 			// set serial params
 
+			if(serialport != null)
+			{
 			int numDataBits = getNumDataBits();
 			if(serialport.DataBits != numDataBits)
 			{
@@ -258,6 +260,8 @@ namespace ATMega
 			
 			// An interrupt is raised only when both its enable bit and its flag are set. Because
 			// the flag stays set, the interrupt is re-raised on every tick until it is cleared.
+			}
+
 			if(BitField.Get(UCSR0B, RXCIE0) && BitField.Get(UCSR0A, RXC0))
 			{
 				controller.SetPending(InterruptController.InterruptVectors.USART_RX);
@@ -265,6 +269,8 @@ namespace ATMega
 			if(BitField.Get(UCSR0B, TXCIE0) && BitField.Get(UCSR0A, TXC0))
 			{
 				controller.SetPending(InterruptController.InterruptVectors.USART_TX);
+				// Entering the TX-complete interrupt clears TXC0.
+				controller.setIntVecClearer(InterruptController.InterruptVectors.USART_TX, () => BitField.Clear(ref UCSR0A, TXC0));
 			}
 			if(BitField.Get(UCSR0B, UDRIE0) && BitField.Get(UCSR0A, UDRE0))
 			{

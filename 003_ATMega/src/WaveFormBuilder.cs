@@ -11,18 +11,18 @@ namespace ATMega
         private static WaveFormBuilder _instance = new WaveFormBuilder();
         private WaveFormBuilder()
         {
-            normalGenerator = new NormalFormGenerator();
-            ctcGenerator = new CTCFormGenerator();
-            fastPWMGenerator = new FastPWMFormGenerator();
-            phaseCorrectGenerator = new PhaseCorrectPWMFormGenerator();
-            phaseFrequencyCorrectGenerator = new PhaseFrequencyCorrectPWMFormGenerator();
+            normalGenerator = new NormalFormGenerator1();
+            ctcGenerator = new CTCFormGenerator1();
+            fastPWMGenerator = new FastPWMFormGenerator1();
+            phaseCorrectGenerator = new PhaseCorrectPWMFormGenerator1();
+            phaseFrequencyCorrectGenerator = new PhaseFrequencyCorrectPWMFormGenerator1();
         }
 
-        private NormalFormGenerator normalGenerator;
-        private CTCFormGenerator ctcGenerator;
-        private FastPWMFormGenerator fastPWMGenerator;
-        private PhaseCorrectPWMFormGenerator phaseCorrectGenerator;
-        private PhaseFrequencyCorrectPWMFormGenerator phaseFrequencyCorrectGenerator;
+        private NormalFormGenerator1 normalGenerator;
+        private CTCFormGenerator1 ctcGenerator;
+        private FastPWMFormGenerator1 fastPWMGenerator;
+        private PhaseCorrectPWMFormGenerator1 phaseCorrectGenerator;
+        private PhaseFrequencyCorrectPWMFormGenerator1 phaseFrequencyCorrectGenerator;
 
         public static WaveFormBuilder Instance()
         {
@@ -33,31 +33,31 @@ namespace ATMega
         /// Several modes share one generator, which tells them apart by the TCCR1A/TCCR1B values
         /// passed to its Tick. Unlisted values such as 13 fall back to the normal generator.
         /// </summary>
-        public WaveFormGenerator this[TimerClock.WGMode mode]
+        public WaveFormGenerator1 this[TimerClock1.WGMode mode]
         {
             get
             {
                 switch (mode)
                 {
-                    case TimerClock.WGMode.NORMAL:
+                    case TimerClock1.WGMode.NORMAL:
                         return normalGenerator;
-                    case TimerClock.WGMode.CTC:
-                    case TimerClock.WGMode.CTC_ICR:
+                    case TimerClock1.WGMode.CTC:
+                    case TimerClock1.WGMode.CTC_ICR:
                         return ctcGenerator;
-                    case TimerClock.WGMode.FAST_PWM_8Bit:
-                    case TimerClock.WGMode.FAST_PWM_9Bit:
-                    case TimerClock.WGMode.FAST_PWM_10Bit:
-                    case TimerClock.WGMode.FAST_PWM_ICR:
-                    case TimerClock.WGMode.FAST_PWM_OCR:
+                    case TimerClock1.WGMode.FAST_PWM_8Bit:
+                    case TimerClock1.WGMode.FAST_PWM_9Bit:
+                    case TimerClock1.WGMode.FAST_PWM_10Bit:
+                    case TimerClock1.WGMode.FAST_PWM_ICR:
+                    case TimerClock1.WGMode.FAST_PWM_OCR:
                         return fastPWMGenerator;
-                    case TimerClock.WGMode.PWM_PHASE_CORRECT_8Bit:
-                    case TimerClock.WGMode.PWM_PHASE_CORRECT_9Bit:
-                    case TimerClock.WGMode.PWM_PHASE_CORRECT_10Bit:
-                    case TimerClock.WGMode.PWM_PHASE_CORRECT_ICR:
-                    case TimerClock.WGMode.PWM_PHASE_CORRECT_OCR:
+                    case TimerClock1.WGMode.PWM_PHASE_CORRECT_8Bit:
+                    case TimerClock1.WGMode.PWM_PHASE_CORRECT_9Bit:
+                    case TimerClock1.WGMode.PWM_PHASE_CORRECT_10Bit:
+                    case TimerClock1.WGMode.PWM_PHASE_CORRECT_ICR:
+                    case TimerClock1.WGMode.PWM_PHASE_CORRECT_OCR:
                         return phaseCorrectGenerator;
-                    case TimerClock.WGMode.PWM_PHASE_FREQUENCY_CORRECT_ICR:
-                    case TimerClock.WGMode.PWM_PHASE_FREQUENCY_CORRECT_OCR:
+                    case TimerClock1.WGMode.PWM_PHASE_FREQUENCY_CORRECT_ICR:
+                    case TimerClock1.WGMode.PWM_PHASE_FREQUENCY_CORRECT_OCR:
                         return phaseFrequencyCorrectGenerator;
                     default: return normalGenerator;
                 }
