@@ -44,7 +44,7 @@ namespace Tests
 			board.ConnectPins(object1, object1.SnapPoints[pin1], object2, object2.SnapPoints[pin2]);
 		}
 
-		static readonly System.Type[] Libraries = { typeof(BasicComponents.Led), typeof(HD44780Lcd.HD44780Lcd) };
+		static readonly System.Type[] Libraries = { typeof(BasicComponents.Led), typeof(HD44780Lcd.HD44780Lcd), typeof(ATMega.ATMega328) };
 
 		public static IElectronicComponent Create(string title)
 		{

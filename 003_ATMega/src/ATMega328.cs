@@ -18,7 +18,7 @@ namespace ATMega
     {
         private ClockSource clockSource = new ClockSource();
         private ATMegaPins pins = new ATMegaPins();
-        private DeviceManager deviceManager;
+        internal DeviceManager deviceManager;
         private string usartLine = "";
 
         public ATMega328()

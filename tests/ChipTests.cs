@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.IO;
+using ATMega;
+using emulare;
+using HD44780Lcd.Display.Components;
+using SimpleDiag;
+using Xunit;
+
+namespace Tests
+{
+	public class ChipTests
+	{
+		static string Example(string name)
+		{
+			string folder = System.AppDomain.CurrentDomain.BaseDirectory;
+			while (!Directory.Exists(Path.Combine(folder, "examples")))
+				folder = Path.GetDirectoryName(folder);
+			return Path.Combine(folder, "examples", name);
+		}
+
+		static int Pin(IElectronicComponent part, string name)
+		{
+			return part.GetPins().FindIndex(pin => pin.Name == name);
+		}
+
+		[Fact]
+		public void ExampleProgramBlinksWritesTheLcdAndPrints()
+		{
+			Board board = new Board();
+			ATMega328 chip = (ATMega328)Bench.Create("ATMega328");
+			IElectronicComponent led = Bench.Create("Led");
+			HD44780Lcd.HD44780Lcd lcd = (HD44780Lcd.HD44780Lcd)Bench.Create("HD44780Lcd");
+			DiagramObject dchip = Bench.Place(board, chip);
+			DiagramObject dled = Bench.Place(board, led, 200);
+			DiagramObject dlcd = Bench.Place(board, lcd, 300);
+			Bench.Wire(board, dchip, Pin(chip, "PB5"), dled, 0);
+			Bench.Wire(board, dchip, Pin(chip, "PD4"), dlcd, Pin(lcd, "E"));
+			Bench.Wire(board, dchip, Pin(chip, "PD5"), dlcd, Pin(lcd, "RS"));
+			for (int i = 0; i < 4; i++)
+				Bench.Wire(board, dchip, Pin(chip, "PB" + i), dlcd, Pin(lcd, "DATA" + i));
+
+			List<string> log = new List<string>();
+			System.EventHandler<LogEventArgs> listener = (sender, e) => log.Add(e.Message);
+			Logger.MessageAdded += listener;
+			Assert.True(chip.LoadProgram(Example("blink.hex")));
+			List<double> levels = new List<double>();
+			Pin plus = led.GetPins()[0];
+			for (int tick = 0; tick < 400000 && levels.Count < 3; tick++)
+			{
+				board.Tick();
+				if (levels.Count == 0 || levels[levels.Count - 1] != plus.Voltage)
+					levels.Add(plus.Voltage);
+			}
+			Logger.MessageAdded -= listener;
+
+			Assert.Equal(new List<double> { 0.0, 5.0, 0.0 }, levels);
+			CharacterLcdDisplay screen = (CharacterLcdDisplay)lcd.GetDisplayableDevice();
+			Assert.Equal("Hello", new string(new[] { screen[0, 0], screen[1, 0], screen[2, 0], screen[3, 0], screen[4, 0] }));
+			Assert.Contains("USART: Hello from the ATmega", log);
+		}
+	}
+}
