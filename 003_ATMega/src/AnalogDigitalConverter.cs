@@ -329,10 +329,9 @@ namespace ATMega
                     }
                     if (VRef > 0)
                     {
-                        // The scaled result is not clamped. Example: 2.5 V against a 5 V reference
-                        // gives 512, but an input above VRef gives 1024 or more, and MakeADCValue
-                        // then truncates it.
-                        conversionValue = (ushort)(MuxVal * 1024 / VRef);
+                        // The scaled result is clamped to 10 bits. Example: 2.5 V against a 5 V
+                        // reference gives 512, and an input at or above VRef gives 1023.
+                        conversionValue = (ushort)System.Math.Min(1023, MuxVal * 1024 / VRef);
                     }
                     else
                     {

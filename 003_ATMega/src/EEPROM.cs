@@ -58,7 +58,7 @@ namespace ATMega
             Memory = new byte[MEMORY_SIZE];
 
             /* register the registers */
-            file.getRegister(0x42).makeReadWriteRegister(delegate() { return EEARH; }, 1, delegate(byte content) { EEARH = content; }, 1);
+            file.getRegister(0x42).makeReadWriteRegister(delegate() { return EEARH; }, 3, delegate(byte content) { EEARH = content; }, 3);
             file.getRegister(0x41).makeReadWriteRegister(delegate() { return EEARL; }, delegate(byte content) { EEARL = content; });
             file.getRegister(0x40).makeReadWriteRegister(delegate() { return EEDR; }, delegate(byte content) { EEDR = content; });
             // The masks limit reads and writes to the low six bits, so the two top bits of EECR
@@ -207,9 +207,9 @@ namespace ATMega
                 if (BitField.Get(EECR, EEMPE))
                 {
                     byte write = 0;
-                    // Only bit 0 of EEARH is used, giving a 9-bit address 0..511; e.g. EEARH 1,
-                    // EEARL 0x20 gives 0x120.
-                    int address = ((EEARH & 0x1) << 8) + EEARL;
+                    // Bits 1..0 of EEARH are used, giving a 10-bit address 0..1023; e.g. EEARH 2,
+                    // EEARL 0x20 gives 0x220.
+                    int address = ((EEARH & 0x3) << 8) + EEARL;
 
                     switch (getMode())
                     {
@@ -238,7 +238,7 @@ namespace ATMega
             /* EEPROM read */
             if (BitField.Get(EECR, EERE))
             {
-                addr = ((EEARH & 0x1) << 8) + EEARL;
+                addr = ((EEARH & 0x3) << 8) + EEARL;
 
                 EEDR = ReadAddress(addr);
 

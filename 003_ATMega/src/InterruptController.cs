@@ -248,7 +248,7 @@ namespace ATMega
             enders = new Ender[NUMBER_OF_VECTORS];
 
             /********** MCUCR - MCU Control Register ************/
-            Register MCUCRRegister = f.getRegister(0x35);
+            Register MCUCRRegister = f.getRegister(0x55);
             // IVSEL writes are accepted only while tickCount > 0, so software must write IVCE
             // first and then IVSEL within the next four CPU ticks.
             MCUCRRegister.registerBitReadHandler(IVSEL, () => BitField.Get(MCUCR, IVSEL));

@@ -5,7 +5,7 @@ namespace ATMega
 {
 	/// <summary>
 	/// Holds the restart-cause flags of the MCU status register and exposes them as individual bits
-	/// of register 85 through read and write handlers.
+	/// of register 0x54 (MCUSR) through read and write handlers.
 	/// </summary>
 	class ResetSource : AVRDevice
 	{
@@ -28,14 +28,14 @@ namespace ATMega
 		{
 			this.deviceManager = deviceManager;
 
-			file.getRegister(85).registerBitReadHandler(BORF, new RegisterBitReadHandler1(this.ReadBorf));
-			file.getRegister(85).registerBitWriteHandler(BORF, new RegisterBitWriteHandler1(this.WriteBorf));
+			file.getRegister(0x54).registerBitReadHandler(BORF, new RegisterBitReadHandler1(this.ReadBorf));
+			file.getRegister(0x54).registerBitWriteHandler(BORF, new RegisterBitWriteHandler1(this.WriteBorf));
 
-            file.getRegister(85).registerBitReadHandler(EXTRF, new RegisterBitReadHandler1(this.ReadEXTRF));
-			file.getRegister(85).registerBitWriteHandler(EXTRF, new RegisterBitWriteHandler1(this.WriteEXTRF));
+            file.getRegister(0x54).registerBitReadHandler(EXTRF, new RegisterBitReadHandler1(this.ReadEXTRF));
+			file.getRegister(0x54).registerBitWriteHandler(EXTRF, new RegisterBitWriteHandler1(this.WriteEXTRF));
 
-			file.getRegister(85).registerBitReadHandler(PORF, new RegisterBitReadHandler1(this.ReadPORF));
-			file.getRegister(85).registerBitWriteHandler(PORF, new RegisterBitWriteHandler1(this.WritePORF));
+			file.getRegister(0x54).registerBitReadHandler(PORF, new RegisterBitReadHandler1(this.ReadPORF));
+			file.getRegister(0x54).registerBitWriteHandler(PORF, new RegisterBitWriteHandler1(this.WritePORF));
 		}
 
 		public override void Reset()

@@ -4,7 +4,7 @@ using emulare;
 namespace ATMega
 {
     /// <summary>
-    /// Timer/counter 1 driven by the I/O clock, by edges on PD4, or by TimerTick calls. The 16-bit
+    /// Timer/counter 1 driven by the I/O clock, by edges on PD5, or by TimerTick calls. The 16-bit
     /// registers are reached through byte halves sharing one TEMP latch.
     /// </summary>
     class TimerClock1 : ClockedAVRDevice
@@ -115,7 +115,7 @@ namespace ATMega
 
             ((IOClock)clockSource.getClock(ClockSource.Clocks.clkIO)).tickEvent += new AbstractClock.Tick(Tick);
             
-            pins.AddHandler(ATMegaPins.Pins.PD4, T0Change);
+            pins.AddHandler(ATMegaPins.Pins.PD5, T0Change);
             TCNTBlocked = false;
         }
 
@@ -290,7 +290,7 @@ namespace ATMega
             prevICP1 = pins[ATMegaPins.Pins.PB0];
         }
         /// <summary>
-        /// External clock on PD4: clock select 6 counts falling edges and 7 counts rising edges.
+        /// External clock T1 on PD5: clock select 6 counts falling edges and 7 counts rising edges.
         /// Each qualifying edge is one timer step with no prescaler.
         /// </summary>
         private void T0Change(PowerLevel before, PowerLevel after)

@@ -322,12 +322,10 @@ namespace ATMega
             //
             if (BitField.Get(TIMSK2, OCIE2B) && BitField.Get(TIFR2, OCF2B))
             {
-                // The compare-B interrupt is raised on the TIMER0_COMPB vector, while compare A
-                // and overflow use TIMER2 vectors.
-                controller.SetPending(InterruptController.InterruptVectors.TIMER0_COMPB);
+                controller.SetPending(InterruptController.InterruptVectors.TIMER2_COMPB);
                 // The clearer runs when the controller serves the vector and clears the flag, so
                 // the interrupt is not raised again.
-                controller.setIntVecClearer(InterruptController.InterruptVectors.TIMER0_COMPB, () => { BitField.Clear(ref TIFR2, OCF2B); });
+                controller.setIntVecClearer(InterruptController.InterruptVectors.TIMER2_COMPB, () => { BitField.Clear(ref TIFR2, OCF2B); });
             }
             if (BitField.Get(TIMSK2, OCIE2A) && BitField.Get(TIFR2, OCF2A))
             {

@@ -18,7 +18,7 @@ namespace ATMega
 
             memory = (DataMemory)deviceManager[DeviceManager.Devices.DATA_MEMORY];
 
-            // The loop body runs eight times but registers the same handlers on 0x60 and 0x55 each
+            // The loop body runs eight times but registers the same handlers on 0x60 and 0x54 each
             // pass, so the last pass's delegates are the ones that stay in place.
             RegisterWriteHandler write_handler = null;
             for (int i = 0; i < 8; ++i)
@@ -80,7 +80,7 @@ namespace ATMega
                     }
                 );
 
-                file.SetRegisterBitReadHandler(0x55, WDRF, delegate(int bit)
+                file.SetRegisterBitReadHandler(0x54, WDRF, delegate(int bit)
                     {
                         return BitField.Get(MCUSR, bit);
                     }
@@ -88,7 +88,7 @@ namespace ATMega
 
                 // Setting WDRF also forces WDE on, and Tick re-asserts WDE on every tick while
                 // WDRF stays set.
-                file.SetRegisterBitWriteHandler(0x55, WDRF, delegate(int bit, bool value)
+                file.SetRegisterBitWriteHandler(0x54, WDRF, delegate(int bit, bool value)
                 {
                     BitField.Set(ref MCUSR, bit, value);
                     if (value)
