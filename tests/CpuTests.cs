@@ -113,5 +113,18 @@ namespace Tests
 			Assert.Contains("RJMP -1", listing);
 			File.Delete(file);
 		}
+	
+		[Fact]
+		public void PortDrivesAndReadsPinsAndEepromKeepsHighAddresses()
+		{
+			chip.GetPins().Find(pin => pin.Name == "PD6").Voltage = 5.0;
+			// DDRB/PORTB bit 5, IN PIND, EEPROM write of 0xA5 at 0x210 and read back, read of 0x000.
+			Run(new ushort[] { 0xE200, 0xB904, 0xB905, 0xB119, 0xE022, 0xBD22, 0xE120, 0xBD21, 0xEA25, 0xBD20, 0x9AFA, 0x9AF9, 0x99F9, 0xCFFE, 0xE020, 0xBD20, 0x9AF8, 0xB530, 0xE020, 0xBD22, 0xBD21, 0x9AF8, 0xB540, 0xCFFF }, 100000);
+			Assert.Equal(5.0, chip.GetPins().Find(pin => pin.Name == "PB5").Voltage);
+			Assert.True((this[17] & 0x40) != 0);
+			Assert.Equal(0xA5, this[19]);
+			Assert.NotEqual(0xA5, this[20]);
+			Assert.Equal(23, PC);
+		}
 	}
 }
