@@ -126,5 +126,15 @@ namespace Tests
 			Assert.NotEqual(0xA5, this[20]);
 			Assert.Equal(23, PC);
 		}
+	
+		[Theory]
+		[InlineData(new ushort[] { 0xE200, 0xB905, 0xB904, 0xCFFF }, 5.0)]
+		[InlineData(new ushort[] { 0xE200, 0xB905, 0xB904, 0xB903, 0xCFFF }, 0.0)]
+		public void OutputTakesTheLatchAndPinWriteTogglesIt(ushort[] words, double pb5)
+		{
+			// PORTB5 latched first, then DDRB5 set; the second program also writes 1 to PINB5.
+			Run(words, 20);
+			Assert.Equal(pb5, chip.GetPins().Find(pin => pin.Name == "PB5").Voltage);
+		}
 	}
 }

@@ -265,14 +265,17 @@ namespace ATMega
                 // This assignment must stay after the loop. Moving it up would make every
                 // comparison equal, and no events would be raised.
                 DDRB = content;
+                // A pin that becomes an output takes the latched PORTB value.
+                for (int bit = 0; bit < 8; bit++)
+                    if (BitField.Get(DDRB, bit)) WriteData(ref PORTB, DDRB, bit, BitField.Get(PORTB, bit), Port.B);
             });
 
             for (int i = 0; i < 8; i++)
             {
                 f.SetRegisterBitReadHandler(35, i, delegate(int bit) { return IsPinHigh(Port.B, bit); });
-                // Writing 1 flips the PORTB latch bit; writing 0 does nothing. This handler
-                // updates only the latch and leaves the pins untouched.
-                f.SetRegisterBitWriteHandler(35, i, delegate(int bit, bool value) { if (value) BitField.Toggle(ref PORTB, bit); });
+                // Writing 1 flips the PORTB latch bit, and the pin with it when it is an output;
+                // writing 0 does nothing.
+                f.SetRegisterBitWriteHandler(35, i, delegate(int bit, bool value) { if (value) WriteData(ref PORTB, DDRB, bit, !BitField.Get(PORTB, bit), Port.B); });
             }
 
             // Port C
@@ -300,13 +303,16 @@ namespace ATMega
                     }
                 }
                 DDRC = content;
+                // A pin that becomes an output takes the latched PORTC value.
+                for (int bit = 0; bit < 7; bit++)
+                    if (BitField.Get(DDRC, bit)) WriteData(ref PORTC, DDRC, bit, BitField.Get(PORTC, bit), Port.C);
             });
 
 
             for (int i = 0; i < 7; i++)
             {
                 f.SetRegisterBitReadHandler(38, i, delegate(int bit) { return IsPinHigh(Port.C, bit); });
-                f.SetRegisterBitWriteHandler(38, i, delegate(int bit, bool value) { if (value) BitField.Toggle(ref PORTC, bit); });
+                f.SetRegisterBitWriteHandler(38, i, delegate(int bit, bool value) { if (value) WriteData(ref PORTC, DDRC, bit, !BitField.Get(PORTC, bit), Port.C); });
             }
 
             // Port D
@@ -332,13 +338,16 @@ namespace ATMega
                     }
                 }
                 DDRD = content;
+                // A pin that becomes an output takes the latched PORTD value.
+                for (int bit = 0; bit < 8; bit++)
+                    if (BitField.Get(DDRD, bit)) WriteData(ref PORTD, DDRD, bit, BitField.Get(PORTD, bit), Port.D);
             });
 
 
             for (int i = 0; i < 8; i++)
             {
                 f.SetRegisterBitReadHandler(41, i, delegate(int bit) { return IsPinHigh(Port.D, bit); });
-                f.SetRegisterBitWriteHandler(41, i, delegate(int bit, bool value) { if (value) BitField.Toggle(ref PORTD, bit); });
+                f.SetRegisterBitWriteHandler(41, i, delegate(int bit, bool value) { if (value) WriteData(ref PORTD, DDRD, bit, !BitField.Get(PORTD, bit), Port.D); });
             }
 
             // The data memory device must already be registered with deviceManager. The pin-change
