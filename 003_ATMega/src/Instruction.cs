@@ -15,7 +15,9 @@ namespace ATMega
         protected RegisterBits Rb;
         protected ByteIndexer Ri = new ByteIndexer();
         protected ByteIndexer Rk = new ByteIndexer();
+        private ByteIndexer result = new ByteIndexer();
         private StatusRegister status;
+        private int cycles;
 
         public abstract ushort DecodeMask { get; }
         public abstract ushort InstructionValue { get; }
@@ -61,7 +63,18 @@ namespace ATMega
         /// </summary>
         public int Ticks(ushort word)
         {
-            string name = GetType().Name;
+            if (this is InstructionBRBS)
+                return BitField.Get(status.flag, word & 7) ? 2 : 1;
+            if (this is InstructionBRBC)
+                return BitField.Get(status.flag, word & 7) ? 1 : 2;
+            // The count depends on the class only, so it is worked out once per instance.
+            if (cycles == 0)
+                cycles = Cycles(GetType().Name);
+            return cycles;
+        }
+
+        private static int Cycles(string name)
+        {
             switch (name)
             {
                 case "InstructionCALL":
@@ -75,10 +88,6 @@ namespace ATMega
                 case "InstructionLPM_2":
                 case "InstructionLPM_3":
                     return 3;
-                case "InstructionBRBS":
-                    return BitField.Get(status.flag, word & 7) ? 2 : 1;
-                case "InstructionBRBC":
-                    return BitField.Get(status.flag, word & 7) ? 1 : 2;
                 case "InstructionADIW":
                 case "InstructionSBIW":
                 case "InstructionMUL":
@@ -98,6 +107,36 @@ namespace ATMega
                     return 2;
             }
             return name.StartsWith("InstructionLD_") || name.StartsWith("InstructionST_") ? 2 : 1;
+        }
+
+        /// <summary>
+        /// Flags of Rd + Rr (+ C) for ADD and ADC: Ri holds Rd and Rk holds Rr from before, R[d]
+        /// the result.
+        /// </summary>
+        protected void AdditionFlags(int d)
+        {
+            result.content = R[d];
+            H = (Ri[3] && Rk[3]) || (Rk[3] && !result[3]) || (!result[3] && Ri[3]);
+            V = (Ri[7] && Rk[7] && !result[7]) || (!Ri[7] && !Rk[7] && result[7]);
+            C = (Ri[7] && Rk[7]) || (Rk[7] && !result[7]) || (!result[7] && Ri[7]);
+            N = result[7];
+            Z = result.content == 0;
+            S = N ^ V;
+        }
+
+        /// <summary>
+        /// Flags of the compare Rd - Rr (- C) = value, with Ri holding Rd and Rk holding Rr. A
+        /// compare with carry only keeps Z set, as SBC does.
+        /// </summary>
+        protected void CompareFlags(byte value, bool withCarry)
+        {
+            result.content = value;
+            H = (!Ri[3] && Rk[3]) || (Rk[3] && result[3]) || (result[3] && !Ri[3]);
+            V = (Ri[7] && !Rk[7] && !result[7]) || (!Ri[7] && Rk[7] && result[7]);
+            C = (!Ri[7] && Rk[7]) || (Rk[7] && result[7]) || (result[7] && !Ri[7]);
+            N = result[7];
+            Z = withCarry ? (value == 0) && Z : value == 0;
+            S = N ^ V;
         }
 
         /// <summary>

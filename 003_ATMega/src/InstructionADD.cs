@@ -33,12 +33,7 @@ namespace ATMega
             Ri.content = R[d];
             Rk.content = R[r];
             R[d] = (byte)(Ri.content + Rk.content);
-            H = (Ri[3] && Rk[3]) || (Rk[3] && !Rb[d][3]) || (!Rb[d][3] && Ri[3]);
-            V = (Ri[7] && Rk[7] && !Rb[d][7]) || (!Ri[7] && !Rk[7] && Rb[d][7]);
-            C = (Ri[7] && Rk[7]) || (Rk[7] && !Rb[d][7]) || (!Rb[d][7] && Ri[7]);
-            N = Rb[d][7];
-            Z = R[d] == 0;
-            S = N ^ V;
+            AdditionFlags(d);
             PC = this.PC;
         }
 

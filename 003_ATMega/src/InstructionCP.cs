@@ -33,14 +33,7 @@ namespace ATMega
             Ri.content = R[d];
             Rk.content = R[r];
             byte value = (byte)(Ri.content - Rk.content);
-            ByteIndexer result = new ByteIndexer();
-            result.content = value;
-            H = (!Ri[3] && Rk[3]) || (Rk[3] && result[3]) || (result[3] && !Ri[3]);
-            V = (Ri[7] && !Rk[7] && !result[7]) || (!Ri[7] && Rk[7] && result[7]);
-            C = (!Ri[7] && Rk[7]) || (Rk[7] && result[7]) || (result[7] && !Ri[7]);
-            N = result[7];
-            Z = value == 0;
-            S = N ^ V;
+            CompareFlags(value, false);
             PC = this.PC;
         }
 
