@@ -58,5 +58,29 @@ namespace Tests
 			Assert.Equal("Hello", new string(new[] { screen[0, 0], screen[1, 0], screen[2, 0], screen[3, 0], screen[4, 0] }));
 			Assert.Contains("USART: Hello from the ATmega", log);
 		}
+
+		[Fact]
+		public void BreakPointHaltsTheRunningBoardAtItsAddress()
+		{
+			BoardCollection.Instance().AddBoard("breakpoint");
+			ATMega328 chip = (ATMega328)Bench.Create("ATMega328");
+			Bench.Place(BoardCollection.Instance().GetBoard("breakpoint").board, chip);
+			ProgramMemory program = (ProgramMemory)chip.deviceManager[DeviceManager.Devices.PROGRAMMEMORY];
+			CPU cpu = (CPU)chip.deviceManager[DeviceManager.Devices.CPU];
+			// LDI R16, 0; INC R16; RJMP .-2
+			ushort[] words = { 0xE000, 0x9503, 0xCFFE };
+			for (int i = 0; i < words.Length; i++)
+				program[i] = words[i];
+			cpu.AddBreakPoint(2);
+			BoardCollection.Instance().PrepareRunningBoard("breakpoint");
+			BoardCrystal.Instance().start();
+			BoardCollection.Instance().StartRunningBoard();
+			for (int wait = 0; wait < 100 && !BoardCrystal.Instance().isHalted(); wait++)
+				System.Threading.Thread.Sleep(100);
+			BoardCrystal.Instance().stop();
+			Assert.True(BoardCrystal.Instance().isHalted());
+			Assert.Equal(2, cpu.getPC());
+			Assert.Equal(1, ((DataMemory)chip.deviceManager[DeviceManager.Devices.DATA_MEMORY])[16]);
+		}
 	}
 }
