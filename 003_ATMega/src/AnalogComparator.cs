@@ -39,10 +39,12 @@ namespace ATMega
 
         readonly DataMemory memory;
         readonly InterruptController controller;
+        readonly ATMegaPins pins;
 
-        public AnalogComparator(DeviceManager deviceManager, RegisterFile f, ClockSource clockSource)
+        public AnalogComparator(DeviceManager deviceManager, RegisterFile f, ClockSource clockSource, ATMegaPins pins)
         {
             this.deviceManager = deviceManager;
+            this.pins = pins;
             memory = (DataMemory)deviceManager[DeviceManager.Devices.DATA_MEMORY];
             controller = (InterruptController)deviceManager[DeviceManager.Devices.INTERRUPTCONTROLLER];
             // ADCSRB
@@ -86,6 +88,9 @@ namespace ATMega
                 return;
             }
             byte prevACSR = ACSR;
+            // The inputs are read in millivolts from AIN0 (PD6) and AIN1 (PD7).
+            AIN0 = (int)(pins.GetVoltage(ATMegaPins.Pins.AIN0) * 1000);
+            AIN1 = (int)(pins.GetVoltage(ATMegaPins.Pins.AIN1) * 1000);
             int signal1, signal2;
             // Each branch picks AIN1 as the negative input, so ACME and the ADSC bit read from
             // ADCSRA never change the result.

@@ -41,7 +41,7 @@ namespace ATMega
 			devices[(int)Devices.CPU] = new CPU(this, clockSource);
 			devices[(int)Devices.RESETSOURCE] = new ResetSource(this, (RegisterFile)this[Devices.REGISTER_FILE], clockSource);
 			devices[(int)Devices.ANALOGTODIGITAL] = new AnalogDigitalConverter(this, (RegisterFile)this[Devices.REGISTER_FILE], clockSource, pins);
-			devices[(int)Devices.ANALOG_COMPARATOR] = new AnalogComparator(this, (RegisterFile)this[Devices.REGISTER_FILE], clockSource);
+			devices[(int)Devices.ANALOG_COMPARATOR] = new AnalogComparator(this, (RegisterFile)this[Devices.REGISTER_FILE], clockSource, pins);
 			devices[(int)Devices.TIMERCOUNTER0] = new TimerClock0(this, (RegisterFile)this[Devices.REGISTER_FILE], clockSource, pins);
 			devices[(int)Devices.TIMERCOUNTER1] = new TimerClock1(this, (RegisterFile)this[Devices.REGISTER_FILE], clockSource, pins);
 			devices[(int)Devices.TIMERCOUNTER2] = new TimerClock2(this, (RegisterFile)this[Devices.REGISTER_FILE], clockSource, pins);

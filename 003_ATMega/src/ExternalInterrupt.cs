@@ -192,7 +192,8 @@ namespace ATMega
 
             /*********** PCIFR Register ********/
             r = f.getRegister(0x3b);
-            r.makeReadWriteRegister(() =>
+            // Writing one to a flag bit clears it, as in EIFR.
+            r.makeInterruptFlagRegister(() =>
             {
                 return PCIFR;
             }, (byte)((0x01 << PCIF0) | (0x01 << PCIF1) | (0x01 << PCIF2)),
@@ -352,10 +353,6 @@ namespace ATMega
                     }
                     break;
             }
-            // The change is marked consumed even when the sense mode ignored it, so an edge is
-            // never seen on a later tick.
-            if(change != null)
-                change.Changed = false;
 
             change = pins.PinChanges[4];
             switch ((EICRA >> 2) & 0x03)
@@ -390,8 +387,6 @@ namespace ATMega
                     }
                     break;
             }
-            if(change != null)
-                change.Changed = false;
 
             // looping throught pin x mask For port pins x0xx and 1 means enabled mask for pin0
             for (int i = 0; i < 8; i++)
@@ -443,6 +438,11 @@ namespace ATMega
                 }
             }
 
+            // The PD2 and PD3 changes are marked consumed after PCINT18/19 have seen them, even
+            // when the sense mode ignored them, so an edge is never seen on a later tick.
+            for (int slot = 3; slot <= 4; slot++)
+                if (pins.PinChanges[slot] != null)
+                    pins.PinChanges[slot].Changed = false;
 
             // An enabled flag is moved to the controller and cleared at once, so software reading
             // EIFR after the tick does not see it set; a disabled flag stays set.

@@ -233,12 +233,8 @@ namespace ATMega
             switch (mode)
             {
                 case Mode.IDLE:
-                    wakeup = checkINT0_INT1(controller, memory) ||
-                        checkTWIAddressMatch(controller) ||
-                        checkTimer2(controller) ||
-                        checkSPMReady(controller) ||
-                        checkADC(controller) ||
-                        checkWDT(controller);
+                    // Every enabled interrupt wakes the chip from IDLE.
+                    wakeup = controller.GetFirstPending() != InterruptController.InterruptVectors.NONE;
                     break;
                 case Mode.ADC_NOISE_REDUCTION:
                     wakeup = checkINT0_INT1(controller, memory) ||

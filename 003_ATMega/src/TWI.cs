@@ -47,9 +47,9 @@ namespace ATMega
                 case 0x10:    // REPEATED START condition transmitted
                     // Bit 7 of TWCR is set on every handled status, as every mode here does.
                     BitField.Set(ref _device.TWCR, 7);
-                    // Bit 7 of TWDR is the bit tested to pick read or write; either way the mode
-                    // is entered, with the status telling whether the address matched.
-                    if (BitField.Get(_device.TWDR, 7))
+                    // Bit 0 of TWDR (R/W) picks read or write; either way the mode is entered,
+                    // with the status telling whether the address matched.
+                    if (BitField.Get(_device.TWDR, 0))
                     {
                         // mask out the last (read/write) bit
                         if (((_device.TWDR & 0xFE) >> 1) == _device.interfaceSlaveAddress)
@@ -96,9 +96,11 @@ namespace ATMega
                     }
                     else
                     {
-                        // if the Interface isn't currently waiting, send a start condition
+                        // if the Interface isn't currently waiting, send a start condition; TWINT
+                        // tells the program that it went out, so 0x08 stands until TWINT is cleared
                         if (BitField.Get(_device.TWCR, 5)) {
                             _device.SetStatus(0x08);
+                            BitField.Set(ref _device.TWCR, 7);
                         }
                         return TwoWire.TWIMode.IDLE;
                     }

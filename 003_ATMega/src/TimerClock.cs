@@ -549,8 +549,7 @@ namespace ATMega
         {
             if (BoardCrystal.Instance().isHalted()) { OCR1B_DB = (UInt16)((OCR1B_DB & 0xff00) + content); return; }
             OCR1BL = content;
-            // Unlike channel A, this writes the live OCR1B directly, not the buffer OCR1B_DB.
-            OCR1B = (UInt16)((TEMP << 8) + OCR1BL);
+            OCR1B_DB = (UInt16)((TEMP << 8) + OCR1BL);
         }
         private byte Read_ICR1H()
         {

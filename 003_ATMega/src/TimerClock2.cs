@@ -310,12 +310,12 @@ namespace ATMega
                 ref oc0, 
                 out OCB);
 
-            // The pin is driven only if the builder reports a change on that output and the given
-            // Port D bit is an output.
-            if (OCA && ports.GetDirection(IOPorts.Port.D, 6) == IOPorts.Direction.OUTPUT)
+            // The pin is driven only if the builder reports a change on that output and its port
+            // bit is an output.
+            if (OCA && ports.GetDirection(IOPorts.Port.B, 3) == IOPorts.Direction.OUTPUT)
                 pins[ATMegaPins.Pins.PB3] = oc2;
 
-            if (OCB && ports.GetDirection(IOPorts.Port.D, 5) == IOPorts.Direction.OUTPUT)
+            if (OCB && ports.GetDirection(IOPorts.Port.D, 3) == IOPorts.Direction.OUTPUT)
                 pins[ATMegaPins.Pins.PD3] = oc0;
 
             // generate interrupts
@@ -397,7 +397,7 @@ namespace ATMega
             //
             // 1 means act in every cpu clock tick
             //
-            // 2..5 use prescalers of 8,64,256,1024
+            // 2..7 use prescalers of 8,32,64,128,256,1024
             //
             // see page 103 in the ebook for these
             //
@@ -427,6 +427,17 @@ namespace ATMega
 
                 case 3:
                     if (tickCounter == 0xffff)
+                        tickCounter = 32;
+
+                    if (tickCounter == 0)
+                    {
+                        TimerTick();
+                        tickCounter = 32;
+                    }
+                    break;
+
+                case 4:
+                    if (tickCounter == 0xffff)
                         tickCounter = 64;
 
                     if (tickCounter == 0)
@@ -436,7 +447,18 @@ namespace ATMega
                     }
                     break;
 
-                case 4:
+                case 5:
+                    if (tickCounter == 0xffff)
+                        tickCounter = 128;
+
+                    if (tickCounter == 0)
+                    {
+                        TimerTick();
+                        tickCounter = 128;
+                    }
+                    break;
+
+                case 6:
                     if (tickCounter == 0xffff)
                         tickCounter = 256;
 
@@ -447,7 +469,7 @@ namespace ATMega
                     }
                     break;
 
-                case 5:
+                case 7:
                     if (tickCounter == 0xffff)
                         tickCounter = 1024;
 
@@ -459,9 +481,8 @@ namespace ATMega
                     break;
             }
 
-            // The decrement also runs in case 1 and for select values 6 and 7, so tickCounter
-            // keeps falling there; a later switch to a prescaler begins with whatever value is
-            // left.
+            // The decrement also runs in case 1, so tickCounter keeps falling there; a later switch
+            // to a prescaler begins with whatever value is left.
             tickCounter--;
         }
     }

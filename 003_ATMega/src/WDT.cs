@@ -125,13 +125,15 @@ namespace ATMega
         }
 
         /// <summary>
-        /// Called by the interrupt controller when the WDT vector is taken. It clears WDIE as well
-        /// as WDIF, so a second timeout without WDIE re-enabled goes to reset when WDE is set.
+        /// Called by the interrupt controller when the WDT vector is taken. With WDE set it clears
+        /// WDIE as well as WDIF, so a second timeout without WDIE re-enabled goes to reset; in
+        /// interrupt mode WDIE stays and every timeout interrupts.
         /// </summary>
         private void WDIFClearer()
         {
             BitField.Clear(ref WDTCSR, WDIF);
-            BitField.Clear(ref WDTCSR, WDIE);
+            if (BitField.Get(WDTCSR, WDE))
+                BitField.Clear(ref WDTCSR, WDIE);
         }
 
         /// <summary>
@@ -194,7 +196,7 @@ namespace ATMega
             if (oldWDTCSR != WDTCSR)
                 memory.IndicateRegisterChange(0x60);
             if (oldMCUSR != MCUSR)
-                memory.IndicateRegisterChange(0x55);
+                memory.IndicateRegisterChange(0x54);
         }
 
         /// <summary>

@@ -196,12 +196,13 @@ namespace ATMega
                 TOP = OCR1A;
 
             // Reaching TOP takes one tick and returning to 0 takes the next, so a period is TOP+1
-            // ticks. For example, with TOP = 3 the counter runs 0,1,2,3,0. TOV1 is set on the
-            // return to 0.
+            // ticks. For example, with TOP = 3 the counter runs 0,1,2,3,0. TOV1 is set only when
+            // the counter goes from MAX to 0.
+            if (TCNT == 0xFFFF)
+                emulare.BitField.Set(ref TIFR1, 0); // TOV1
             if (TCNT == TOP)
             {
                 TCNT = 0;
-                emulare.BitField.Set(ref TIFR1, 0); // TOV1
             }
             else
             {

@@ -146,11 +146,12 @@ namespace ATMega
         {
             // Compared against the OCR0A value left from the previous tick, before the buffered
             // value is copied in below.
+            // TOV is set only when the counter goes from MAX to 0.
+            if (TCNT0 == 0xFF)
+                BitField.Set(ref TIFR0, 0); //TOVn
             if (TCNT0 == OCR0A)
             {
                 TCNT0 = 0;
-                // TOV is set on the wrap to 0 in this mode as well.
-                BitField.Set(ref TIFR0, 0); //TOVn
             }
             else
             {

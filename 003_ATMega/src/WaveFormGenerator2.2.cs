@@ -179,12 +179,12 @@ namespace ATMega
         {
             // The test uses the OCR2A value from the previous tick, because the reload happens
             // below this check.
+            // TIFR2 bit 0 (TOV2) is set only when the counter goes from MAX to 0.
+            if (TCNT2 == 0xFF)
+                BitField.Set(ref TIFR2, 0);
             if (TCNT2 == OCR2A)
             {
                 TCNT2 = 0;
-                // In this mode the TIFR2 bit 0 flag is set on the restart at the OCR2A match, not
-                // on a 0xFF wrap.
-                BitField.Set(ref TIFR2, 0);
             }
             else
             {                

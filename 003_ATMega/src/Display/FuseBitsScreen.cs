@@ -6,8 +6,8 @@ using System.Windows.Forms;
 namespace ATMega.Display
 {
     /// <summary>
-    /// Shows the fuse bits as check boxes, one group per fuse byte. The boxes start unchecked and
-    /// are never read, so nothing chosen here leaves the dialog.
+    /// Shows the fuse bits as check boxes, one group per fuse byte; a checked box is a programmed
+    /// fuse. Ok writes the boxes back to FuseBits.
     /// </summary>
     public class FuseBitsScreen : Form
     {
@@ -42,6 +42,13 @@ namespace ATMega.Display
         {
             InitializeComponent();
             this.deviceManager = deviceManager;
+            foreach (FuseBits.Bits fuse in Enum.GetValues(typeof(FuseBits.Bits)))
+                Box(fuse).Checked = FuseBits.IsFuseProgrammed(fuse);
+        }
+
+        private CheckBox Box(FuseBits.Bits fuse)
+        {
+            return (CheckBox)Controls.Find("cb" + fuse, true)[0];
         }
 
         protected override void Dispose(bool disposing)
@@ -373,6 +380,9 @@ namespace ATMega.Display
         /// </summary>
         private void btnOk_Click(object sender, EventArgs e)
         {
+            FuseBits fuseBits = new FuseBits();
+            foreach (FuseBits.Bits fuse in Enum.GetValues(typeof(FuseBits.Bits)))
+                fuseBits.ProgramFuse(fuse, Box(fuse).Checked ? FuseBits.State.PROGRAMMED : FuseBits.State.UNPROGRAMMED);
             this.Close();
         }
 
