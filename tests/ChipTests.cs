@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Tests
 {
+	[Collection("Crystal")]
 	public class ChipTests
 	{
 		static string Example(string name)
@@ -73,11 +74,11 @@ namespace Tests
 				program[i] = words[i];
 			cpu.AddBreakPoint(2);
 			BoardCollection.Instance().PrepareRunningBoard("breakpoint");
-			BoardCrystal.Instance().start();
 			BoardCollection.Instance().StartRunningBoard();
+			System.Threading.Thread.Sleep(100);
 			for (int wait = 0; wait < 100 && !BoardCrystal.Instance().isHalted(); wait++)
 				System.Threading.Thread.Sleep(100);
-			BoardCrystal.Instance().stop();
+			cpu.ClearAllBreakPoints();
 			Assert.True(BoardCrystal.Instance().isHalted());
 			Assert.Equal(2, cpu.getPC());
 			Assert.Equal(1, ((DataMemory)chip.deviceManager[DeviceManager.Devices.DATA_MEMORY])[16]);

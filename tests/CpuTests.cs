@@ -9,7 +9,8 @@ namespace Tests
 	/// Small programs (assembled with Debian's avr-as, words copied here) run on the chip's own
 	/// DeviceManager and ClockSource.
 	/// </summary>
-	public class CpuTests
+	[Collection("Crystal")]
+	public partial class CpuTests
 	{
 		ATMega328 chip = new ATMega328();
 

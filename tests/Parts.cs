@@ -23,6 +23,28 @@ namespace Tests
 	}
 
 	/// <summary>
+	/// The host's clock thread, started once for the tests that run the board through it and
+	/// stopped after the last (a stopped BoardCrystal never starts again).
+	/// </summary>
+	public class Crystal : System.IDisposable
+	{
+		public Crystal()
+		{
+			BoardCrystal.Instance().start();
+		}
+
+		public void Dispose()
+		{
+			BoardCrystal.Instance().stop();
+		}
+	}
+
+	[Xunit.CollectionDefinition("Crystal")]
+	public class CrystalCollection : Xunit.ICollectionFixture<Crystal>
+	{
+	}
+
+	/// <summary>
 	/// Places parts and wires their pins the way the host window does.
 	/// </summary>
 	public static class Bench

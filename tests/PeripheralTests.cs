@@ -1,0 +1,81 @@
+using ATMega;
+using emulare;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Peripherals driven by small programs on the chip. Every vector n runs INC Rn; RETI, so Rn
+	/// counts the entries of vector n; the program itself starts at word 0x34 and keeps to
+	/// R26..R31.
+	/// </summary>
+	public partial class CpuTests
+	{
+		void RunWithVectors(ushort[] main, int ticks)
+		{
+			ushort[] words = new ushort[0x34 + main.Length];
+			words[0] = 0x940C;
+			words[1] = 0x0034;
+			for (int n = 1; n < 26; n++)
+			{
+				words[2 * n] = (ushort)(0x9403 | n << 4);
+				words[2 * n + 1] = 0x9518;
+			}
+			main.CopyTo(words, 0x34);
+			Run(words, ticks);
+		}
+
+		void Tick(int ticks)
+		{
+			for (int i = 0; i < ticks; i++)
+				chip.Tick();
+		}
+
+		Pin ChipPin(string name)
+		{
+			return chip.GetPins().Find(pin => pin.Name == name);
+		}
+
+		[Fact]
+		public void EdgesOnPd2EnterInt0AndItsPinChangeInterrupt()
+		{
+			// INT0 on a rising edge, PCINT18 (PD2) in pin-change group 2, then SEI.
+			RunWithVectors(new ushort[] { 0xE0E3, 0x93E0, 0x0069, 0xE0E1, 0xBBED, 0xE0E4, 0x93E0, 0x0068, 0x93E0, 0x006D, 0x9478, 0xCFFF }, 100);
+			ChipPin("PD2").Voltage = 0.0;
+			Tick(100);
+			ChipPin("PD2").Voltage = 5.0;
+			Tick(100);
+			Assert.Equal(1, this[1]);
+			Assert.Equal(2, this[5]);
+		}
+
+		[Fact]
+		public void TimersRaiseCompareAndOverflowInterruptsAndDriveTheirPins()
+		{
+			// Timer 1 CTC on OCR1A = 99 at clk/8 toggling OC1A, OCR1B = 50 read back into R26;
+			// timer 0 CTC on OCR0A = 199 at clk/8; timer 2 fast PWM on OC2A, OCR2A = 128, clk/32.
+			// The board runs, so the 16-bit registers go through TEMP as in a program run.
+			BoardCrystal.Instance().resume();
+			RunWithVectors(new ushort[] { 0xE6E3, 0xE0F0, 0x93F0, 0x0089, 0x93E0, 0x0088, 0xE3E2, 0x93F0, 0x008B, 0x93E0, 0x008A, 0x91A0, 0x008A, 0xE4E0, 0x93E0, 0x0080, 0xE0E7, 0x93E0, 0x006F, 0xE0EA, 0x93E0, 0x0081, 0xECE7, 0xBDE7, 0xE0E2, 0xBDE4, 0xE0E3, 0x93E0, 0x006E, 0xE0E2, 0xBDE5, 0xE8E0, 0x93E0, 0x00B3, 0xE8E3, 0x93E0, 0x00B0, 0xE0E3, 0x93E0, 0x0070, 0x93E0, 0x00B1, 0xE0EA, 0xB9E4, 0x9478, 0xCFFF }, 100);
+			int pb1 = 0, pb3 = 0;
+			double lastPb1 = ChipPin("PB1").Voltage, lastPb3 = ChipPin("PB3").Voltage;
+			for (int i = 0; i < 50000; i++)
+			{
+				chip.Tick();
+				if (ChipPin("PB1").Voltage != lastPb1) { pb1++; lastPb1 = ChipPin("PB1").Voltage; }
+				if (ChipPin("PB3").Voltage != lastPb3) { pb3++; lastPb3 = ChipPin("PB3").Voltage; }
+			}
+			BoardCollection.Instance().HaltRunningBoard();
+			Assert.Equal(50, this[26]);
+			Assert.InRange(this[11], 60, 64);
+			Assert.InRange(this[12], 60, 65);
+			Assert.Equal(0, this[13]);
+			Assert.InRange(this[14], 30, 33);
+			Assert.Equal(0, this[16]);
+			Assert.Equal(6, this[9]);
+			Assert.InRange(this[7], 6, 7);
+			Assert.InRange(pb1, 60, 64);
+			Assert.InRange(pb3, 11, 13);
+		}
+	}
+}
