@@ -83,5 +83,31 @@ namespace Tests
 			Assert.Equal(2, cpu.getPC());
 			Assert.Equal(1, ((DataMemory)chip.deviceManager[DeviceManager.Devices.DATA_MEMORY])[16]);
 		}
+
+		[Fact]
+		public void ChipWindowsOpenAndFuseBitsAreWrittenBack()
+		{
+			ATMega328 chip = new ATMega328();
+			using (ATMega.Display.ADCConverter adc = new ATMega.Display.ADCConverter(chip.deviceManager, new ATMegaPins()))
+			{
+				adc.Show();
+				Assert.True(adc.Visible);
+			}
+			ATMega.Display.FuseBitsScreen fuses = new ATMega.Display.FuseBitsScreen(chip.deviceManager);
+			fuses.Show();
+			System.Windows.Forms.CheckBox wdton = (System.Windows.Forms.CheckBox)fuses.Controls.Find("cbWDTON", true)[0];
+			Assert.True(((System.Windows.Forms.CheckBox)fuses.Controls.Find("cbSPIEN", true)[0]).Checked);
+			Assert.False(wdton.Checked);
+			wdton.Checked = true;
+			((System.Windows.Forms.Button)fuses.Controls.Find("btnOk", true)[0]).PerformClick();
+			try
+			{
+				Assert.True(FuseBits.IsFuseProgrammed(FuseBits.Bits.WDTON));
+			}
+			finally
+			{
+				new FuseBits().ProgramFuse(FuseBits.Bits.WDTON, FuseBits.State.UNPROGRAMMED);
+			}
+		}
 	}
 }

@@ -77,5 +77,64 @@ namespace Tests
 			Assert.InRange(pb1, 60, 64);
 			Assert.InRange(pb3, 11, 13);
 		}
+
+		[Fact]
+		public void AnalogInputsAreConvertedAndCompared()
+		{
+			ChipPin("PC0").Voltage = 2.5;
+			ChipPin("PC1").Voltage = 5.0;
+			ChipPin("PD6").Voltage = 3.0;
+			ChipPin("PD7").Voltage = 1.0;
+			// Comparator interrupt on; ADC0 then ADC1 against AVcc into R27:R26 and R29:R28;
+			// then ACSR read into R31.
+			RunWithVectors(new ushort[] { 0xE0E8, 0xBFE0, 0x9478, 0xE4E0, 0x93E0, 0x007C, 0xECE1, 0x93E0, 0x007A, 0x91E0, 0x007A, 0xFDE6, 0xCFFC, 0x91A0, 0x0078, 0x91B0, 0x0079, 0xE4E1, 0x93E0, 0x007C, 0xECE1, 0x93E0, 0x007A, 0x91E0, 0x007A, 0xFDE6, 0xCFFC, 0x91C0, 0x0078, 0x91D0, 0x0079, 0xB7F0, 0xCFFE }, 2000);
+			Assert.Equal(512, this[27] << 8 | this[26]);
+			Assert.Equal(1023, this[29] << 8 | this[28]);
+			Assert.Equal(1, this[23]);
+			Assert.True((this[31] & 0x20) != 0);
+		}
+
+		[Fact]
+		public void SerialInterfacesExchangeBytesWithTheHost()
+		{
+			USART0 usart = (USART0)Devices[DeviceManager.Devices.USART0];
+			SPI spi = (SPI)Devices[DeviceManager.Devices.SPI];
+			TwoWire twi = (TwoWire)Devices[DeviceManager.Devices.TWI];
+			string sent = "";
+			usart.DataSend += (sender, e) => sent += e.data;
+			usart.AddUserData(new ushort[] { 'A' });
+			spi.AddInterfaceByte(0x99);
+			twi.SetInterfaceSlaveAddress(0x50);
+			// USART byte in and back plus one; SPI master sends 0x3C; TWI master START, SLA+W
+			// to 0x50, data 0x5A, STOP.
+			Run(new ushort[] { 0xE1E8, 0x93E0, 0x00C1, 0x91E0, 0x00C0, 0xFFE7, 0xCFFC, 0x91A0, 0x00C6, 0x95A3, 0x93A0, 0x00C6, 0xE5E0, 0xBDEC, 0xE3EC, 0xBDEE, 0xB5ED, 0xFFE7, 0xCFFD, 0xB5BE, 0xEAE4, 0x93E0, 0x00BC, 0x91E0, 0x00BC, 0xFFE7, 0xCFFC, 0x91C0, 0x00B9, 0xEAE0, 0x93E0, 0x00BB, 0xE8E4, 0x93E0, 0x00BC, 0x91E0, 0x00BC, 0xFFE7, 0xCFFC, 0x91D0, 0x00B9, 0xE5EA, 0x93E0, 0x00BB, 0xE8E4, 0x93E0, 0x00BC, 0x91E0, 0x00BC, 0xFFE7, 0xCFFC, 0xE9E4, 0x93E0, 0x00BC, 0xCFFF }, 1000);
+			Assert.Equal("B", sent);
+			Assert.Equal(0x99, this[27]);
+			Assert.Equal(new byte[] { 0x3C }, spi.GetInterfaceInBytes().ToArray());
+			Assert.Equal(0x08, this[28]);
+			Assert.Equal(0x18, this[29]);
+			twi.GetSlaveSent(out byte data, out bool waiting);
+			Assert.True(waiting);
+			Assert.Equal(0x5A, data);
+			Assert.Equal(54, PC);
+		}
+
+		[Fact]
+		public void WatchdogInInterruptModeInterruptsOnEveryTimeout()
+		{
+			// WDTCSR = WDIE at 2048 cycles, SEI.
+			RunWithVectors(new ushort[] { 0xE4E0, 0x93E0, 0x0060, 0x9478, 0xCFFF }, 7000);
+			Assert.Equal(3, this[6]);
+		}
+
+		[Fact]
+		public void TimerOverflowWakesTheChipFromIdle()
+		{
+			// Timer 0 overflow interrupt at clk/8, SMCR = IDLE with SE, then SLEEP; INC R26 in a
+			// loop.
+			RunWithVectors(new ushort[] { 0xE0E1, 0x93E0, 0x006E, 0xBFE3, 0xE0E2, 0xBDE5, 0x9478, 0x9588, 0x95A3, 0xCFFD }, 7000);
+			Assert.Equal(3, this[16]);
+			Assert.Equal(3, this[26]);
+		}
 	}
 }
