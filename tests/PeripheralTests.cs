@@ -39,14 +39,23 @@ namespace Tests
 		[Fact]
 		public void EdgesOnPd2EnterInt0AndItsPinChangeInterrupt()
 		{
-			// INT0 on a rising edge, PCINT18 (PD2) in pin-change group 2, then SEI.
-			RunWithVectors(new ushort[] { 0xE0E3, 0x93E0, 0x0069, 0xE0E1, 0xBBED, 0xE0E4, 0x93E0, 0x0068, 0x93E0, 0x006D, 0x9478, 0xCFFF }, 100);
+			// INT0 on a rising edge, PCINT18 (PD2) in pin-change group 2, PCINT0 (PB0) masked in
+			// while its group stays off, then SEI.
+			RunWithVectors(new ushort[] { 0xE0E3, 0x93E0, 0x0069, 0xE0E1, 0xBBED, 0x93E0, 0x006B, 0xE0E4, 0x93E0, 0x0068, 0x93E0, 0x006D, 0x9478, 0xCFFF }, 100);
 			ChipPin("PD2").Voltage = 0.0;
 			Tick(100);
 			ChipPin("PD2").Voltage = 5.0;
 			Tick(100);
 			Assert.Equal(1, this[1]);
 			Assert.Equal(2, this[5]);
+
+			// A disabled group keeps its flag until a 1 is written to it.
+			ChipPin("PB0").Voltage = 5.0;
+			Tick(100);
+			DataMemory memory = (DataMemory)Devices[DeviceManager.Devices.DATA_MEMORY];
+			Assert.Equal(1, memory[0x3B]);
+			memory[0x3B] = 1;
+			Assert.Equal(0, memory[0x3B]);
 		}
 
 		[Fact]
