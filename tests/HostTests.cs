@@ -111,5 +111,30 @@ namespace Tests
 			Components.Instance().LoadList();
 			Assert.DoesNotContain(Components.Instance().GetDLLs(), path => path.Contains("emulare-libs"));
 		}
+
+		class ClickedDiagram : SimpleDiag.SimpleDiag
+		{
+			public void DoubleClickAndReleaseAt(int x, int y, int releaseX, int releaseY)
+			{
+				System.Windows.Forms.MouseEventArgs press = new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 2, x, y, 0);
+				OnMouseDown(press);
+				OnMouseDoubleClick(press);
+				OnMouseUp(new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, releaseX, releaseY, 0));
+			}
+		}
+
+		[Fact]
+		public void DoubleClickedPartStaysWhereItIs()
+		{
+			ClickedDiagram diag = new ClickedDiagram();
+			DiagramObject led = Bench.Place(new Board(), Bench.Create("Led"), 40, 60);
+			diag.AddObject(led);
+			DiagramObject clicked = null;
+			// The handler's window takes the mouse-up, which reaches the diagram elsewhere.
+			diag.ObjectDoubleClicked += (sender, e) => clicked = e._object;
+			diag.DoubleClickAndReleaseAt(50, 70, 5, 5);
+			Assert.Same(led, clicked);
+			Assert.Equal(new System.Drawing.Point(40, 60), led.Origin);
+		}
 	}
 }

@@ -513,6 +513,10 @@ namespace SimpleDiag
 
 		protected override void OnMouseDoubleClick(MouseEventArgs e)
 		{
+			// The double-click ends the press: a window the handler opens may take the mouse-up,
+			// and the box must not move when the press is released there.
+			_MsDown = false;
+			_MsObject = null;
 			if (doubleClickHandler != null)
 			{
 				DiagramObject obj = GetObjectAtPoint(new Point(e.X,e.Y));
