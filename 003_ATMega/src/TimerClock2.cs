@@ -72,6 +72,7 @@ namespace ATMega
         // variables simulating the timer
         //
         private int tickCounter;
+        private static readonly int[] Prescalers = { 0, 1, 8, 32, 64, 128, 256, 1024 };
 
         // registers
         //
@@ -390,7 +391,7 @@ namespace ATMega
             if (BitField.Get(ASSR, AS2))
                 return;
 
-            // this switch looks at the CS2x register bits
+            // this looks at the CS2x register bits
             //
             // 0 is the signal to turn off, so we're done if 
             // the device isn't configured
@@ -401,87 +402,31 @@ namespace ATMega
             //
             // see page 103 in the ebook for these
             //
-            switch (TCCR2B & 0x7)
+            int select = TCCR2B & 0x7;
+            if (select == 0)
+                return;
+
+            if (select == 1)
             {
-                case 0:
-                    return;
+                TimerTick();
+            }
+            else
+            {
+                // 0xffff marks a counter that has not been loaded with this divisor yet; it
+                // then counts down from the divisor, and a timer tick occurs each time it
+                // reaches zero. Example: with divisor 8 the counter is 8 after loading and
+                // falls to 0 at the eighth IO tick.
+                if (tickCounter == 0xffff)
+                    tickCounter = Prescalers[select];
 
-                case 1:
+                if (tickCounter == 0)
+                {
                     TimerTick();
-                    break;
-
-                case 2:
-                    // 0xffff marks a counter that has not been loaded with this divisor yet; it
-                    // then counts down from the divisor, and a timer tick occurs each time it
-                    // reaches zero. Example: with divisor 8 the counter is 8 after loading and
-                    // falls to 0 at the eighth IO tick.
-                    if (tickCounter == 0xffff)
-                        tickCounter = 8;
-
-                    if (tickCounter == 0)
-                    {
-                        TimerTick();
-                        tickCounter = 8;
-                    }
-                    break;
-
-                case 3:
-                    if (tickCounter == 0xffff)
-                        tickCounter = 32;
-
-                    if (tickCounter == 0)
-                    {
-                        TimerTick();
-                        tickCounter = 32;
-                    }
-                    break;
-
-                case 4:
-                    if (tickCounter == 0xffff)
-                        tickCounter = 64;
-
-                    if (tickCounter == 0)
-                    {
-                        TimerTick();
-                        tickCounter = 64;
-                    }
-                    break;
-
-                case 5:
-                    if (tickCounter == 0xffff)
-                        tickCounter = 128;
-
-                    if (tickCounter == 0)
-                    {
-                        TimerTick();
-                        tickCounter = 128;
-                    }
-                    break;
-
-                case 6:
-                    if (tickCounter == 0xffff)
-                        tickCounter = 256;
-
-                    if (tickCounter == 0)
-                    {
-                        TimerTick();
-                        tickCounter = 256;
-                    }
-                    break;
-
-                case 7:
-                    if (tickCounter == 0xffff)
-                        tickCounter = 1024;
-
-                    if (tickCounter == 0)
-                    {
-                        TimerTick();
-                        tickCounter = 1024;
-                    }
-                    break;
+                    tickCounter = Prescalers[select];
+                }
             }
 
-            // The decrement also runs in case 1, so tickCounter keeps falling there; a later switch
+            // The decrement also runs for select 1, so tickCounter keeps falling there; a later switch
             // to a prescaler begins with whatever value is left.
             tickCounter--;
         }
