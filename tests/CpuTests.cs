@@ -34,8 +34,7 @@ namespace Tests
 			ProgramMemory program = (ProgramMemory)Devices[DeviceManager.Devices.PROGRAMMEMORY];
 			for (int i = 0; i < words.Length; i++)
 				program[i] = words[i];
-			for (int i = 0; i < ticks; i++)
-				chip.Tick();
+			Tick(ticks);
 		}
 
 		[Fact]
@@ -105,8 +104,7 @@ namespace Tests
 			file = Path.GetTempFileName();
 			File.WriteAllBytes(file, new byte[] { 0x05, 0xE5, 0xFF, 0xCF });
 			Assert.True(chip.LoadProgram(file));
-			for (int i = 0; i < 10; i++)
-				chip.Tick();
+			Tick(10);
 			Assert.Equal(0x55, this[16]);
 			Assert.Equal(0xFFFF, program[200]);
 			string listing = ((CPU)Devices[DeviceManager.Devices.CPU]).disAssemble(0);
@@ -118,10 +116,10 @@ namespace Tests
 		[Fact]
 		public void PortDrivesAndReadsPinsAndEepromKeepsHighAddresses()
 		{
-			chip.GetPins().Find(pin => pin.Name == "PD6").Voltage = 5.0;
+			ChipPin("PD6").Voltage = 5.0;
 			// DDRB/PORTB bit 5, IN PIND, EEPROM write of 0xA5 at 0x210 and read back, read of 0x000.
 			Run(new ushort[] { 0xE200, 0xB904, 0xB905, 0xB119, 0xE022, 0xBD22, 0xE120, 0xBD21, 0xEA25, 0xBD20, 0x9AFA, 0x9AF9, 0x99F9, 0xCFFE, 0xE020, 0xBD20, 0x9AF8, 0xB530, 0xE020, 0xBD22, 0xBD21, 0x9AF8, 0xB540, 0xCFFF }, 100000);
-			Assert.Equal(5.0, chip.GetPins().Find(pin => pin.Name == "PB5").Voltage);
+			Assert.Equal(5.0, ChipPin("PB5").Voltage);
 			Assert.True((this[17] & 0x40) != 0);
 			Assert.Equal(0xA5, this[19]);
 			Assert.NotEqual(0xA5, this[20]);
@@ -135,7 +133,7 @@ namespace Tests
 		{
 			// PORTB5 latched first, then DDRB5 set; the second program also writes 1 to PINB5.
 			Run(words, 20);
-			Assert.Equal(pb5, chip.GetPins().Find(pin => pin.Name == "PB5").Voltage);
+			Assert.Equal(pb5, ChipPin("PB5").Voltage);
 		}
 	}
 }
