@@ -94,6 +94,7 @@ namespace Tests
 			Directory.CreateDirectory(folder);
 			string dll = Path.Combine(folder, "BasicComponents.dll");
 			File.Copy(typeof(BasicComponents.Led).Assembly.Location, dll, true);
+			Assert.Equal(@"..\emulare-libs\BasicComponents.dll", RelativePath.Create(dll, Path.Combine(Path.GetTempPath(), "emulare", "emulare.exe")));
 
 			Components.Instance().Add(dll);
 			Components.Instance().SaveList();

@@ -34,6 +34,8 @@ namespace emulare
 						if(basepath[Idx] != abspath[Idx])
 							break;
 					}
+					while(Idx > 0 && abspath[Idx - 1] != '\\')
+						Idx--;
 					if(Idx != 0)
 					{
 						string ExtraPart = abspath.Substring(Idx);
