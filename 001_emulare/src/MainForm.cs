@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -15,6 +16,9 @@ namespace emulare
 		SimpleDiag.SimpleDiag diag = new SimpleDiag.SimpleDiag();
 		TreeView palette = new TreeView();
 		ListBox log = new ListBox();
+		const int LogLines = 500;
+		ConcurrentQueue<string> pendingLog = new ConcurrentQueue<string>();
+		Timer logTimer = new Timer { Interval = 250 };
 		BoardInfo boardInfo;
 		int placed;
 
@@ -58,6 +62,7 @@ namespace emulare
 
 			log.Dock = DockStyle.Bottom;
 			log.Height = 120;
+			logTimer.Tick += delegate { ShowPendingLog(); };
 
 			Controls.Add(scroller);
 			Controls.Add(new Splitter { Dock = DockStyle.Left });
@@ -80,6 +85,7 @@ namespace emulare
 		{
 			base.OnLoad(e);
 			Logger.MessageAdded += LogMessage;
+			logTimer.Start();
 			DiagramInvalidator.Repainter += Repaint;
 			Components.Instance().ComponentLoaded += delegate { FillPalette(); };
 			Components.Instance().ComponentSaved += delegate { FillPalette(); };
@@ -104,22 +110,38 @@ namespace emulare
 			BoardCollection.Instance().HaltRunningBoard();
 			BoardCrystal.Instance().stop();
 			Logger.MessageAdded -= LogMessage;
+			logTimer.Stop();
 			DiagramInvalidator.Repainter -= Repaint;
 			board.DisposeComponents();
 			base.OnFormClosing(e);
 		}
 
+		/// <summary>
+		/// Raised on any thread, at any rate: the message only waits in a queue for ShowPendingLog.
+		/// </summary>
 		private void LogMessage(object sender, LogEventArgs e)
 		{
-			if (IsDisposed)
+			pendingLog.Enqueue(e.Message);
+		}
+
+		/// <summary>
+		/// On the UI thread a few times a second: the queued messages join the log in one batch,
+		/// which keeps the newest LogLines and shows the last.
+		/// </summary>
+		private void ShowPendingLog()
+		{
+			if (pendingLog.IsEmpty)
 				return;
-			if (InvokeRequired)
-			{
-				BeginInvoke(new EventHandler<LogEventArgs>(LogMessage), sender, e);
-				return;
-			}
-			log.Items.Add(e.Message);
-			log.TopIndex = log.Items.Count - 1;
+			string message;
+			while (pendingLog.Count > LogLines)
+				pendingLog.TryDequeue(out message);
+			log.BeginUpdate();
+			while (pendingLog.TryDequeue(out message))
+				log.Items.Add(message);
+			while (log.Items.Count > LogLines)
+				log.Items.RemoveAt(0);
+			log.EndUpdate();
+			log.TopIndex = Math.Max(0, log.Items.Count - log.ClientSize.Height / log.ItemHeight);
 		}
 
 		/// <summary>
