@@ -105,20 +105,27 @@ namespace Tests
 		[Theory]
 		[InlineData("HResistor")]
 		[InlineData("VResistor")]
-		public void ResistorPassesTheDrivenSideToTheFloatingSide(string title)
+		public void ResistorPassesVccToAChipInputUntilThePinDrivesItsLatch(string title)
 		{
+			// VCC → resistor → PC1, an input from reset. The program waits 300 clocks, then makes
+			// PC1 an output, whose PORTC bit is 0: LDI R17,100; DEC R17; BRNE -2; LDI R16,2;
+			// OUT DDRC,R16; RJMP -1.
+			ATMega.ATMega328 chip = (ATMega.ATMega328)Bench.Create("ATMega328");
+			DiagramObject dchip = Bench.Place(board, chip);
 			IElectronicComponent resistor = Bench.Create(title);
-			Probe source = new Probe("out");
-			Probe sink = new Probe("in");
-			DiagramObject dresistor = Bench.Place(board, resistor, 100);
-			Bench.Wire(board, Bench.Place(board, source), 0, dresistor, 0);
-			Bench.Wire(board, dresistor, 1, Bench.Place(board, sink, 200), 0);
-			source.GetPins()[0].Voltage = 5.0;
-			Tick();
-			Assert.Equal(0.0, sink.GetPins()[0].Voltage);
-			sink.GetPins()[0].Tristate();
-			Tick();
-			Assert.Equal(5.0, sink.GetPins()[0].Voltage);
+			DiagramObject dresistor = Bench.Place(board, resistor, 200);
+			Bench.Wire(board, Bench.Place(board, Bench.Create("VCC"), 300), 0, dresistor, 0);
+			Pin pc1 = chip.GetPins().Find(pin => pin.Name == "PC1");
+			Bench.Wire(board, dresistor, 1, dchip, chip.GetPins().IndexOf(pc1));
+			ushort[] words = { 0xE614, 0x951A, 0xF7F1, 0xE002, 0xB907, 0xCFFF };
+			ATMega.ProgramMemory program = (ATMega.ProgramMemory)chip.deviceManager[ATMega.DeviceManager.Devices.PROGRAMMEMORY];
+			for (int i = 0; i < words.Length; i++)
+				program[i] = words[i];
+			Tick(50);
+			Assert.Equal(5.0, pc1.Voltage);
+			Tick(400);
+			Assert.Equal(0.0, pc1.Voltage);
+			Assert.Equal(0.0, resistor.GetPins()[1].Voltage);
 		}
 	}
 }

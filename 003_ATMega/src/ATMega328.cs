@@ -20,12 +20,18 @@ namespace ATMega
         private ATMegaPins pins = new ATMegaPins();
         internal DeviceManager deviceManager;
         private string usartLine = "";
+        /// <summary>
+        /// Set by a reset and by a change of direction; the next tick, which comes after the
+        /// board's wires are connected, lets the input pins float.
+        /// </summary>
+        private bool floatInputs;
 
         public ATMega328()
         {
             ((T0Clock)clockSource.getClock(ClockSource.Clocks.clkT0)).SetPins(pins);
             deviceManager = new DeviceManager(clockSource, pins);
             Usart.DataSend += UsartDataSend;
+            Ports.DirectionChanged += delegate { floatInputs = true; };
             Reset();
         }
 
@@ -37,6 +43,11 @@ namespace ATMega
         private EEPROM Eeprom
         {
             get { return (EEPROM)deviceManager[DeviceManager.Devices.EEPROM]; }
+        }
+
+        private IOPorts Ports
+        {
+            get { return (IOPorts)deviceManager[DeviceManager.Devices.IO_PORTS]; }
         }
 
         private USART0 Usart
@@ -73,6 +84,11 @@ namespace ATMega
 
         public override void Tick()
         {
+            if (floatInputs)
+            {
+                floatInputs = false;
+                Ports.FloatInputs();
+            }
             clockSource.Tick();
         }
 
@@ -80,6 +96,7 @@ namespace ATMega
         {
             deviceManager.Reset();
             clockSource.StartAll();
+            floatInputs = true;
         }
 
         /// <summary>

@@ -193,6 +193,20 @@ namespace ATMega
             BitField.Set(ref datareg, bit, value);
         }
 
+        /// <summary>
+        /// Tristates every pin whose direction bit is 0, so that a part such as a resistor may
+        /// drive it; an output keeps driving its latch.
+        /// </summary>
+        public void FloatInputs()
+        {
+            for (int bit = 0; bit < 8; bit++)
+            {
+                if (GetDirection(Port.B, bit) == Direction.INPUT) pins.GetList()[(int)BPins[bit] - 1].Tristate();
+                if (bit < 7 && GetDirection(Port.C, bit) == Direction.INPUT) pins.GetList()[(int)CPins[bit] - 1].Tristate();
+                if (GetDirection(Port.D, bit) == Direction.INPUT) pins.GetList()[(int)DPins[bit] - 1].Tristate();
+            }
+        }
+
         public event EventHandler<DirectionChangedEventArgs> DirectionChanged
         {
             add { directionChanged += value; }
