@@ -59,6 +59,30 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Int0LevelSenseRequestsOnlyWhileEnabledAndEdgesCountOncePerRise()
+		{
+			// PD2 low for 300 clocks under the reset default (level-low, INT0 masked), then INT0
+			// enabled on a rising edge: LDI R26,100; DEC R26; BRNE -2; EICRA = 3; EIMSK = 1; SEI.
+			ChipPin("PD2").Voltage = 0.0;
+			RunWithVectors(new ushort[] { 0xE6A4, 0x95AA, 0xF7F1, 0xE0E3, 0x93E0, 0x0069, 0xE0E1, 0xBBED, 0x9478, 0xCFFF }, 400);
+			Assert.Equal(0, this[1]);
+			for (int rise = 1; rise <= 2; rise++)
+			{
+				ChipPin("PD2").Voltage = 5.0;
+				Tick(100);
+				ChipPin("PD2").Voltage = 0.0;
+				Tick(100);
+				Assert.Equal(rise, this[1]);
+			}
+
+			// Level-low enabled, on a new chip: entered again and again while PD2 is held low.
+			chip = new ATMega328();
+			ChipPin("PD2").Voltage = 0.0;
+			RunWithVectors(new ushort[] { 0xE0E1, 0xBBED, 0x9478, 0xCFFF }, 400);
+			Assert.InRange(this[1], 10, 255);
+		}
+
+		[Fact]
 		public void TimersRaiseCompareAndOverflowInterruptsAndDriveTheirPins()
 		{
 			// Timer 1 CTC on OCR1A = 99 at clk/8 toggling OC1A, OCR1B = 50 read back into R26;

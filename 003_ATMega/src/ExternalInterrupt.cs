@@ -323,7 +323,9 @@ namespace ATMega
             {
                 case (int)SenseControl.LEVEL_LOW:
                     INT0_value = pins[ATMegaPins.Pins.PD2];
-                    if (INT0_value == PowerLevel.Low) BitField.Set(ref EIFR, INTF0);
+                    // A low level requests the interrupt only while it is enabled; the flag is
+                    // never latched, so a masked low level leaves nothing behind.
+                    BitField.Set(ref EIFR, INTF0, INT0_value == PowerLevel.Low && BitField.Get(EIMSK, INT0));
                     break;
 
 
@@ -359,7 +361,9 @@ namespace ATMega
             {
                 case (int)SenseControl.LEVEL_LOW:
                     INT1_value = pins[ATMegaPins.Pins.PD3];
-                    if (INT1_value == PowerLevel.Low) BitField.Set(ref EIFR, INTF1);
+                    // A low level requests the interrupt only while it is enabled; the flag is
+                    // never latched, so a masked low level leaves nothing behind.
+                    BitField.Set(ref EIFR, INTF1, INT1_value == PowerLevel.Low && BitField.Get(EIMSK, INT1));
                     break;
 
 
