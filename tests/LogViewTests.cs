@@ -17,6 +17,8 @@ namespace Tests
 		{
 			public string[] LogFromThreads(int threads, int lines, int seconds)
 			{
+				// An empty library list, which the window loads without a message box.
+				Components.Instance().SaveList();
 				MainForm form = new MainForm();
 				form.Show();
 				ListBox log = form.Controls.OfType<ListBox>().Single();

@@ -1,10 +1,36 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using emulare;
 using SimpleDiag;
 
+namespace System.Runtime.CompilerServices
+{
+	/// <summary>
+	/// Not in net48: the compiler runs a method that carries it when the module is loaded.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	sealed class ModuleInitializerAttribute : Attribute
+	{
+	}
+}
+
 namespace Tests
 {
+	static class UserSettings
+	{
+		/// <summary>
+		/// Before any test: the library lists that the tests save go to a folder of their own,
+		/// not to the user's (Mono keeps isolated storage under XDG_CONFIG_HOME).
+		/// </summary>
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void KeepApart()
+		{
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "emulare-tests"));
+		}
+	}
+
 	/// <summary>
 	/// A bare part with named pins and no image, so the core draws it with DefaultDrawings.
 	/// </summary>
