@@ -122,6 +122,53 @@ namespace Tests
 				OnMouseDoubleClick(press);
 				OnMouseUp(new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, releaseX, releaseY, 0));
 			}
+
+			public void ClickPin(DiagramObject part, int pin)
+			{
+				System.Windows.Forms.MouseEventArgs click = new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, part.Origin.X + part.SnapPoints[pin].X, part.Origin.Y + part.SnapPoints[pin].Y, 0);
+				OnMouseDown(click);
+				OnMouseUp(click);
+			}
+		}
+
+		static string LinePath(string file)
+		{
+			XmlDocument xml = new XmlDocument();
+			xml.Load(file);
+			return xml.SelectSingleNode("/board/wires/wire/linePath").InnerXml;
+		}
+
+		[Theory]
+		[InlineData("Led", 1, 190, 60, "Ground", 0, 340, 60)]
+		[InlineData("VCC", 0, 100, 200, "Led", 0, 190, 60)]
+		public void WireBetweenNeighboursStaysBetweenThemAndOpensWithItsPath(string title1, int pin1, int x1, int y1, string title2, int pin2, int x2, int y2)
+		{
+			// Led − to the Ground beside it, where the palette puts them, and VCC dragged below
+			// the LED to its +; clicked pin to pin as the user does.
+			Board board = new Board();
+			ClickedDiagram diag = new ClickedDiagram();
+			diag.LineConnected += (sender, e) => board.ConnectPins(e.Object1, e.SnapPoint1, e.Object2, e.SnapPoint2);
+			DiagramObject part1 = Bench.Place(board, Bench.Create(title1), x1, y1);
+			DiagramObject part2 = Bench.Place(board, Bench.Create(title2), x2, y2);
+			diag.AddObject(part1);
+			diag.AddObject(part2);
+			diag.ClickPin(part1, pin1);
+			diag.ClickPin(part2, pin2);
+			string file = Path.GetTempFileName();
+			board.SaveBoard(file, diag);
+			XmlDocument xml = new XmlDocument();
+			xml.Load(file);
+			foreach (XmlNode x in xml.SelectNodes("/board/wires/wire/linePath/segment/*[self::x1 or self::x2]"))
+				Assert.InRange(int.Parse(x.InnerText), System.Math.Min(x1, x2), System.Math.Max(x1 + part1.Dimensions.Width, x2 + part2.Dimensions.Width));
+
+			Board loaded = new Board();
+			SimpleDiag.SimpleDiag loadedDiag = new SimpleDiag.SimpleDiag();
+			loaded.LoadBoard(file, loadedDiag);
+			string resaved = Path.GetTempFileName();
+			loaded.SaveBoard(resaved, loadedDiag);
+			Assert.Equal(LinePath(file), LinePath(resaved));
+			File.Delete(file);
+			File.Delete(resaved);
 		}
 
 		[Fact]

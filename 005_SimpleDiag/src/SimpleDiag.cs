@@ -1122,12 +1122,12 @@ namespace SimpleDiag
 				if (object1.Origin.X < object2.Origin.X)
 				{
 					width = object2.Origin.X - object1.Origin.X + object1.Dimensions.Width;
-					xpos = object2.Origin.Y - width/2 - iteration;
+					xpos = object2.Origin.X - width/2 - iteration;
 				}
 				else // object2.X is to the left of object1.X
 				{
 					width = object1.Origin.X - object2.Origin.X + object2.Dimensions.Width;
-					xpos = object1.Origin.Y - width/2 - iteration;
+					xpos = object1.Origin.X - width/2 - iteration;
 				}
 				#region draw around the object on the side nearest to the snap point
 				if (width < 10)
