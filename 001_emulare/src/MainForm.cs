@@ -133,7 +133,7 @@ namespace emulare
 			if (pendingLog.IsEmpty)
 				return;
 			string message;
-			while (pendingLog.Count > LogLines)
+			for (int drop = pendingLog.Count - LogLines; drop > 0; drop--)
 				pendingLog.TryDequeue(out message);
 			log.BeginUpdate();
 			while (pendingLog.TryDequeue(out message))
