@@ -127,5 +127,27 @@ namespace Tests
 			Assert.Equal(0.0, pc1.Voltage);
 			Assert.Equal(0.0, resistor.GetPins()[1].Voltage);
 		}
+
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void ResistorWiredToAnInputThatHasFloatedPassesVccWithNoReset(bool chipEndFirst)
+		{
+			ATMega.ATMega328 chip = (ATMega.ATMega328)Bench.Create("ATMega328");
+			DiagramObject dchip = Bench.Place(board, chip);
+			// RJMP -1, with PC1 an input from reset.
+			((ATMega.ProgramMemory)chip.deviceManager[ATMega.DeviceManager.Devices.PROGRAMMEMORY])[0] = 0xCFFF;
+			Tick();
+			DiagramObject dresistor = Bench.Place(board, Bench.Create("HResistor"), 200);
+			Bench.Wire(board, Bench.Place(board, Bench.Create("VCC"), 300), 0, dresistor, 0);
+			Pin pc1 = chip.GetPins().Find(pin => pin.Name == "PC1");
+			int chipPin = chip.GetPins().IndexOf(pc1);
+			if (chipEndFirst)
+				Bench.Wire(board, dchip, chipPin, dresistor, 1);
+			else
+				Bench.Wire(board, dresistor, 1, dchip, chipPin);
+			Tick();
+			Assert.Equal(5.0, pc1.Voltage);
+		}
 	}
 }

@@ -8,6 +8,10 @@ namespace emulare
         public string Name { get; set; }
         public int PinIndex { get; set; }
         private Wire _Connection = null;
+        /// <summary>
+        /// Set by Tristate and cleared when the pin drives a voltage again.
+        /// </summary>
+        private bool floating;
 
         public event EventHandler<PinChangedEventArgs>  PinChanged;
         public double Voltage
@@ -15,6 +19,7 @@ namespace emulare
             get { return _voltage; }
             set
             {
+                floating = false;
                 if (_voltage != value)
                 {
                     if (PinChanged != null)
@@ -49,9 +54,20 @@ namespace emulare
             set 
             {
                 _Connection = value;
-                // Attaching a wire pushes this pin's current voltage onto it; assigning null only
-                // detaches.
-                if ((value != null)) _Connection.Voltage = Voltage;
+                // A floating pin takes the wire's voltage and tristates it; any other pin learns
+                // that the wire is tristated and pushes its current voltage onto it. Assigning
+                // null only detaches.
+                if (value == null) return;
+                if (floating)
+                {
+                    WireVoltageChanged(value.Voltage);
+                    value.TriState(this);
+                }
+                else
+                {
+                    if (value.IsTriState) WireTristate();
+                    value.Voltage = Voltage;
+                }
             }
         }
 
@@ -72,6 +88,7 @@ namespace emulare
 
         public void Tristate()
         {
+            floating = true;
             if (Connection != null)
             {
                 Connection.TriState(this);
