@@ -245,9 +245,6 @@ namespace ATMega
         }
 
         /// <summary>
-        /// Returns the live list, not a copy, so callers can alter the pins directly.
-        /// </summary>
-        /// <summary>
         /// Adds a handler for a pin's level changes; several handlers on one pin all run.
         /// </summary>
         public void AddHandler(Pins pin, Change handler)
@@ -255,6 +252,9 @@ namespace ATMega
             changeHandlers[(int)pin - 1] += handler;
         }
 
+        /// <summary>
+        /// Returns the live list, not a copy, so callers can alter the pins directly.
+        /// </summary>
         public List<Pin> GetList()
         {
             return pins;
