@@ -38,6 +38,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void BitFieldReadsAndTogglesTheSignBit()
+		{
+			int x = int.MinValue;
+			Assert.True(BitField.Get(x, 31));
+			BitField.Toggle(ref x, 31);
+			Assert.Equal(0, x);
+		}
+
+		[Fact]
 		public void DefaultDrawingGivesOneSnapPointPerPinOnTheEdge()
 		{
 			Probe part = new Probe("a", "b", "c", "d", "e");

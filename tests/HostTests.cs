@@ -49,10 +49,15 @@ namespace Tests
 			SimpleDiag.SimpleDiag diag = new SimpleDiag.SimpleDiag();
 			DiagramObject vcc = Bench.Place(board, Bench.Create("VCC"), 20, 40);
 			DiagramObject led = Bench.Place(board, Bench.Create("Led"), 200, 40);
+			DiagramObject resistor = Bench.Place(board, Bench.Create("HResistor"), 20, 120);
 			diag.AddObject(vcc);
 			diag.AddObject(led);
+			diag.AddObject(resistor);
 			Bench.Wire(board, vcc, 0, led, 0);
 			diag.AddLine(Line(vcc, 0, led, 0));
+			// A wire from one pin of a part to another of the same part.
+			Bench.Wire(board, resistor, 0, resistor, 1);
+			diag.AddLine(Line(resistor, 0, resistor, 1));
 			string file = Path.GetTempFileName();
 			board.SaveBoard(file, diag);
 
@@ -61,7 +66,7 @@ namespace Tests
 			loaded.LoadBoard(file, loadedDiag);
 			Assert.True(loadedDiag.HasObjectWitText(vcc.Text));
 			Assert.True(loadedDiag.HasObjectWitText(led.Text));
-			Assert.Equal("0Vcc-1+;", Wires(file));
+			Assert.Equal("0Vcc-1+;2c1-2c2;", Wires(file));
 			Assert.Equal(Wires(file), Resaved(loaded, loadedDiag));
 
 			// A part moved in the file no longer meets its saved line: a new path is routed.
@@ -84,6 +89,17 @@ namespace Tests
 			Assert.Throws<InvalidXMLException>(() => new Board().LoadBoard(file, new SimpleDiag.SimpleDiag()));
 			File.WriteAllText(file, "<board><doc-version>0.1</doc-version><components><component><name>x</name><dll>Missing.dll</dll><title>NoSuchPart</title><version>1</version></component></components></board>");
 			Assert.ThrowsAny<Exception>(() => new Board().LoadBoard(file, new SimpleDiag.SimpleDiag()));
+
+			// A library that is not in the list is looked for in the program's folder, not in the
+			// folder the file names.
+			string folder = Path.Combine(Path.GetTempPath(), "emulare-elsewhere");
+			Directory.CreateDirectory(folder);
+			File.Copy(typeof(BasicComponents.Led).Assembly.Location, Path.Combine(folder, "BasicComponents.dll"), true);
+			foreach (string dll in Components.Instance().GetDLLs())
+				Components.Instance().Remove(dll);
+			File.WriteAllText(file, "<board><doc-version>0.1</doc-version><components><component><name>x</name><dll>" + Path.Combine(folder, "BasicComponents.dll") + "</dll><title>Led</title><version>1</version><specific /><position><x>0</x><y>0</y></position></component></components><wires /></board>");
+			Record.Exception(() => new Board().LoadBoard(file, new SimpleDiag.SimpleDiag()));
+			Assert.DoesNotContain(Components.Instance().GetDLLs(), path => path.Contains("emulare-elsewhere"));
 			File.Delete(file);
 		}
 
@@ -111,6 +127,12 @@ namespace Tests
 			Components.Instance().SaveList();
 			Components.Instance().LoadList();
 			Assert.DoesNotContain(Components.Instance().GetDLLs(), path => path.Contains("emulare-libs"));
+
+			// The program's own assembly holds the abstract ElectronicComponent: it is skipped.
+			string program = typeof(Board).Assembly.Location;
+			Components.Instance().Add(program);
+			Assert.Empty(Components.Instance().GetInfo(program).components);
+			Components.Instance().Remove(program);
 		}
 
 		class ClickedDiagram : SimpleDiag.SimpleDiag

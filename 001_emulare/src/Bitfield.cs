@@ -9,7 +9,7 @@ namespace emulare
 
 		public static bool Get(int x, int pos)
 		{
-			return ((x & (1 << pos)) > 0);
+			return ((x & (1 << pos)) != 0);
 		}
 		public static bool Get(ushort x, int pos)
 		{

@@ -359,7 +359,8 @@ namespace emulare
 							
 						IElectronicComponent other = GetComponentFromPin(otherPin);
 						int index2 = GetComponentIndex(other);
-						if(index1 < index2)
+						// A wire between two pins of one part is written from its first end.
+						if(index1 < index2 || (index1 == index2 && pin.Connection.Connections[0] == pin))
 						{
 							XmlElement xwire = StoreWire(xml, bc.component, index1, index2, pin, otherPin, diag);
 							xwires.AppendChild(xwire);
@@ -414,8 +415,8 @@ namespace emulare
 				}
 				else
 				{
-					// load it!
-					Components.Instance().Add(dll);
+					// load it, from the program's folder only, whatever folder the file names
+					Components.Instance().Add(Path.Combine(Path.GetDirectoryName(typeof(Board).Assembly.Location), Path.GetFileName(dll)));
 					if(Components.Instance().HasComponent(dll, title))
 					{
 						component = Components.Instance().CreateInstance(title);

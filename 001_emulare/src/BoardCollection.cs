@@ -56,6 +56,11 @@ namespace emulare
 					// Removing inside the foreach is allowed only because the loop breaks at once;
 					// continuing would throw.
 					boards.Remove(bi);
+					lock (this)
+					{
+						if (runningBoard == bi) runningBoard = null;
+						if (preparedBoard == bi) preparedBoard = null;
+					}
 					break;
 				}
 			}
@@ -73,12 +78,12 @@ namespace emulare
 			return null;
 		}
 
+		/// <summary>
+		/// One clock drives every board, so it is halted once.
+		/// </summary>
 		public void HaltAllBoards()
 		{
-			foreach (BoardInfo bi in boards)
-			{
-				BoardCrystal.Instance().halt(true);
-			}
+			BoardCrystal.Instance().halt(true);
 		}
 
 		public String GetRunningBoard()

@@ -51,7 +51,12 @@ namespace emulare
 				}
 				else if (halting2)
 				{
-					halted = true;
+					// Only if no resume came after the read above.
+					lock (this)
+					{
+						if (halting)
+							halted = true;
+					}
 				}
 
 				// Sleeps while halted so an idle clock does not spin; a running clock ticks with

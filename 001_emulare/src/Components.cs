@@ -149,8 +149,8 @@ namespace emulare
             foreach (Type type in types)
             {
                 // Matched by the interface's full name, so a type only counts if it implements
-                // that exact interface name.
-                if (type.GetInterface(typeof(IElectronicComponent).FullName) != null)
+                // that exact interface name; an abstract type can't be created and is skipped.
+                if (!type.IsAbstract && type.GetInterface(typeof(IElectronicComponent).FullName) != null)
                 {
                     ComponentInfo component = new ComponentInfo();
                     component.component = (IElectronicComponent)Activator.CreateInstance(type);
@@ -268,9 +268,8 @@ namespace emulare
             try
             {
                 // FileMode.Create replaces any earlier list completely.
-                IsolatedStorageFileStream writeStream = new IsolatedStorageFileStream(fileName, FileMode.Create, isoStore);
-                doc.Save(writeStream);
-                writeStream.Close();
+                using (IsolatedStorageFileStream writeStream = new IsolatedStorageFileStream(fileName, FileMode.Create, isoStore))
+                    doc.Save(writeStream);
             }
             catch (Exception ex)
             {
@@ -294,9 +293,8 @@ namespace emulare
             doc.XmlResolver = null;
             try
             {
-                IsolatedStorageFileStream readStream = new IsolatedStorageFileStream(fileName, FileMode.Open, isoStore);
-                doc.Load(readStream);
-                readStream.Close();
+                using (IsolatedStorageFileStream readStream = new IsolatedStorageFileStream(fileName, FileMode.Open, isoStore))
+                    doc.Load(readStream);
                 loaded = true;
             }
             catch
