@@ -86,6 +86,14 @@ namespace Tests
 			HelloWorld(true);
 			Assert.Equal("Hello", Line(0));
 			Assert.Equal("World", Line(1));
+
+			// A data read (R/W high, two nibbles) writes nothing: the next character follows.
+			Pin(2, true);
+			Send(true, 0xF, 4);
+			Send(true, 0xF, 4);
+			Pin(2, false);
+			Write(true, '!', true);
+			Assert.Equal('!', ((CharacterLcdDisplay)lcd.GetDisplayableDevice())[5, 1]);
 		}
 
 		[Fact]

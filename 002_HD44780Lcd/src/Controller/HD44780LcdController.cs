@@ -26,9 +26,9 @@ namespace HD44780Lcd.Controller {
 		}
 
         private void Pins_PinChanged(object sender, PinChangedEventArgs e) {
-            // Bus values are latched only on a change of E to low; changes on other pins are
-            // ignored.
-            if(sender == pins.PinE && e.Level == PowerLevel.Low) {
+            // Bus values are latched only on a change of E to low while R/W is low (a write);
+            // changes on other pins, and read cycles, are ignored.
+            if(sender == pins.PinE && e.Level == PowerLevel.Low && pins.PinRW.Level != PowerLevel.High) {
 
                 // clear raw data
                 if(Mode == BitMode.Eight || (Mode == BitMode.Four && ReadHighNibble))

@@ -110,6 +110,7 @@ namespace HD44780Lcd.Display.Components
             blinkTimer.Interval = 500; // 1/2 sec
             blinkTimer.Tick += new EventHandler(blinkTimer_Tick);
             blinkTimer.Enabled = true;
+            this.Disposed += delegate { blinkTimer.Dispose(); };
         }
 
         /// <summary>
@@ -220,6 +221,8 @@ namespace HD44780Lcd.Display.Components
                                         pixelSpacingX, pixelSpacingY
                                 );
                 }
+            pixelOn.Dispose();
+            pixelOff.Dispose();
         }
     }
 
@@ -878,8 +881,8 @@ namespace HD44780Lcd.Display.Components
                                             0b01110,
                                             0b00000 };
             Characters[0x6A] = new byte[] { 0b00010, 
+                                            0b00000, 
                                             0b00110, 
-                                            0b00010, 
                                             0b00010, 
                                             0b00010, 
                                             0b10010, 
