@@ -151,6 +151,11 @@ namespace Tests
 				OnMouseDown(click);
 				OnMouseUp(click);
 			}
+
+			public void Press(System.Windows.Forms.Keys key)
+			{
+				OnKeyDown(new System.Windows.Forms.KeyEventArgs(key));
+			}
 		}
 
 		static string LinePath(string file)
@@ -191,6 +196,28 @@ namespace Tests
 			Assert.Equal(LinePath(file), LinePath(resaved));
 			File.Delete(file);
 			File.Delete(resaved);
+		}
+
+		[Fact]
+		public void LineInProgressIsDroppedByDeleteAndByClear()
+		{
+			// A selected part is deleted while a line from its pin is being drawn.
+			ClickedDiagram diag = new ClickedDiagram();
+			DiagramObject led = Bench.Place(new Board(), Bench.Create("Led"), 40, 60);
+			diag.AddObject(led);
+			int disconnected = 0;
+			diag.LineDisconnected += (sender, e) => disconnected++;
+			led.Selected = true;
+			diag.ClickPin(led, 0);
+			diag.Press(System.Windows.Forms.Keys.Delete);
+			Assert.Equal(0, disconnected);
+			Assert.False(diag.HasObjectWitText(led.Text));
+
+			// After Clear, a press where a pin was starts nothing.
+			diag.AddObject(led);
+			diag.Clear();
+			diag.ClickPin(led, 0);
+			Assert.Null(diag.GetLineFromSnapPoint(led, led.SnapPoints[0]));
 		}
 
 		[Fact]

@@ -71,7 +71,8 @@ namespace BasicComponents
                 SizeF sz = g.MeasureString(text, f);
                 int x = img.Width / 2 - (int)(sz.Width / 2);
                 int y = img.Height / 2 - (int)(sz.Height / 2);
-                g.DrawString(text, f, new SolidBrush(Color.Black), x, y);
+                g.DrawString(text, f, Brushes.Black, x, y);
+                f.Dispose();
             };
         }
 

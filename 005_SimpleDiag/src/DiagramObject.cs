@@ -65,13 +65,14 @@ namespace SimpleDiag
 
       Painter(backGraphics, Selected);
 
-      // Only the buffer is drawn at (x, y). Origin itself is left unchanged while dragging.
+      // The buffer and its caption are drawn at (x, y). Origin itself is left unchanged while
+      // dragging.
       g.DrawImage(backBuffer, x, y);
 
       //Text immer horizontal verschieben (rechteckige Komponenten)
       if (Text != null)
       {
-        g.DrawString(Text, font, brush, new Point(Origin.X, Origin.Y - 10));
+        g.DrawString(Text, font, brush, new Point(x, y - 10));
       }
       backGraphics.Dispose();
     }
@@ -126,6 +127,7 @@ namespace SimpleDiag
         _dimensions = value;
         // Every new size replaces the buffer, so the painter always gets a bitmap of exactly Width
         // x Height. A zero or negative size makes Bitmap throw.
+        backBuffer?.Dispose();
         backBuffer = new Bitmap(_dimensions.Width, _dimensions.Height);
       }
     }

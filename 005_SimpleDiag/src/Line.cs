@@ -178,8 +178,9 @@ namespace SimpleDiag
       {
         // The colour is picked from Selected on every draw, so toggling selection only needs a
         // redraw.
-        Pen p = new Pen(new SolidBrush(this.Selected ? this.SelectedColor : this.NormalColor));
-        g.DrawLine(p, segment.p1, segment.p2);
+        using (SolidBrush b = new SolidBrush(this.Selected ? this.SelectedColor : this.NormalColor))
+        using (Pen p = new Pen(b))
+          g.DrawLine(p, segment.p1, segment.p2);
       }
     }
     #endregion

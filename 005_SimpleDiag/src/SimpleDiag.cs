@@ -525,7 +525,7 @@ namespace SimpleDiag
 					doubleClickHandler(this, new DoubleClickedEventArgs(obj));
 				}
 			}
-			base.OnDoubleClick(e);
+			base.OnMouseDoubleClick(e);
 		}
 
 		protected override void OnMouseClick(MouseEventArgs e)
@@ -593,6 +593,9 @@ namespace SimpleDiag
 				SaveCursor = this.Cursor;				
 				diffx = _MsDownX - _MsObject.Origin.X;
 				diffy = _MsDownY - _MsObject.Origin.Y;
+				// Until the pointer moves, the pressed box is drawn where it stands.
+				movingImageX = _MsObject.Origin.X;
+				movingImageY = _MsObject.Origin.Y;
 
 				// Pressing on a box away from its snap points abandons the line in progress.
 				if (DrawingLine && !IsAboveSnapPoint(new Point(e.X, e.Y)))
@@ -769,6 +772,8 @@ namespace SimpleDiag
 			}
 			else if (e.KeyCode == Keys.Delete)
 			{
+				// A line in progress is dropped first, as Escape does; it connects nothing yet.
+				if (DrawingLine) OnKeyDown(new KeyEventArgs(Keys.Escape));
 				RemoveSelected();
 			}
 			else if (e.KeyCode == Keys.Return)
@@ -1531,6 +1536,7 @@ namespace SimpleDiag
 			_MsObject = null;
 			_objects.Clear();
 			_lines.Clear();
+			CalculateSnapRectangles();
 		}
 		/// <summary>
 		/// Returns whether any of the objects contained by this diagram
