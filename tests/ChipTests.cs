@@ -92,6 +92,13 @@ namespace Tests
 			{
 				adc.Show();
 				Assert.True(adc.Visible);
+				// The temperature input while the window is hidden (where each marker reads as not
+				// shown), then shown again: the ADC0 marker is off.
+				System.Windows.Forms.Control adc0 = adc.Controls.Find("pbConnected11", true)[0];
+				adc.Hide();
+				((DataMemory)chip.deviceManager[DeviceManager.Devices.DATA_MEMORY])[0x7C] = 0x08;
+				adc.Show();
+				Assert.False(adc0.Visible);
 			}
 			ATMega.Display.FuseBitsScreen fuses = new ATMega.Display.FuseBitsScreen(chip.deviceManager);
 			fuses.Show();

@@ -102,6 +102,10 @@ namespace Tests
 			Assert.Throws<InvalidHexException>(() => program.Load(file));
 
 			file = Path.GetTempFileName();
+			File.WriteAllText(file, "");
+			program.Load(file);
+			Assert.Equal(0xFFFF, program[0]);
+
 			File.WriteAllBytes(file, new byte[] { 0x05, 0xE5, 0xFF, 0xCF });
 			Assert.True(chip.LoadProgram(file));
 			Tick(10);
@@ -124,6 +128,16 @@ namespace Tests
 			Assert.Equal(0xA5, this[19]);
 			Assert.NotEqual(0xA5, this[20]);
 			Assert.Equal(23, PC);
+
+			// Write-only mode at 0 on an EEPROM file holding 0xF0: EEDR = 0x3C, EECR = EEPM1 |
+			// EEMPE, then EEPE. Only bits set in the file's byte stay: 0x30.
+			chip = new ATMega328();
+			string file = Path.GetTempFileName();
+			File.WriteAllBytes(file, new byte[] { 0xF0 });
+			((EEPROM)Devices[DeviceManager.Devices.EEPROM]).EepromFile = file;
+			Run(new ushort[] { 0xE3EC, 0xBDE0, 0xE2E4, 0xBBEF, 0x9AF9, 0xCFFF }, 100);
+			Assert.Equal(0x30, File.ReadAllBytes(file)[0]);
+			File.Delete(file);
 		}
 	
 		[Theory]

@@ -36,6 +36,22 @@ namespace Tests
 			return chip.GetPins().Find(pin => pin.Name == name);
 		}
 
+		/// <summary>
+		/// Runs the chip and counts the changes of each named pin.
+		/// </summary>
+		int[] Toggles(int ticks, params string[] names)
+		{
+			int[] toggles = new int[names.Length];
+			for (int i = 0; i < ticks; i++)
+			{
+				double[] before = System.Array.ConvertAll(names, name => ChipPin(name).Voltage);
+				chip.Tick();
+				for (int n = 0; n < names.Length; n++)
+					if (ChipPin(names[n]).Voltage != before[n]) toggles[n]++;
+			}
+			return toggles;
+		}
+
 		[Fact]
 		public void EdgesOnPd2EnterInt0AndItsPinChangeInterrupt()
 		{
@@ -112,6 +128,64 @@ namespace Tests
 		}
 
 		[Fact]
+		public void CompareRegistersShapeEachTimersWaveform()
+		{
+			// CTC on OCRxA = 99 at clk/8 with channel B toggling at OCRxB = 50, on timers 0, 1 and
+			// 2: OC0B on PD5, OC1B on PB2, OC2B on PD3.
+			RunWithVectors(new ushort[] { 0xE2E8, 0xB9EA, 0xE0E4, 0xB9E4, 0xE6E3, 0xBDE7, 0xE3E2, 0xBDE8, 0xE1E2, 0xBDE4, 0xE0E2, 0xBDE5, 0xE0F0, 0xE6E3, 0x93F0, 0x0089, 0x93E0, 0x0088, 0xE3E2, 0x93F0, 0x008B, 0x93E0, 0x008A, 0xE1E0, 0x93E0, 0x0080, 0xE0EA, 0x93E0, 0x0081, 0xE6E3, 0x93E0, 0x00B3, 0xE3E2, 0x93E0, 0x00B4, 0xE1E2, 0x93E0, 0x00B0, 0xE0E2, 0x93E0, 0x00B1, 0xCFFF }, 100);
+			foreach (int toggles in Toggles(20000, "PD5", "PB2", "PD3"))
+				Assert.InRange(toggles, 23, 26);
+
+			// Timer 0 phase correct with OCR0A as top, started while OCR0A is still 0, then
+			// OCR0A = 100: the count stays within 0..100.
+			chip = new ATMega328();
+			RunWithVectors(new ushort[] { 0xE0E1, 0xBDE4, 0xE0E9, 0xBDE5, 0xE6E4, 0xBDE7, 0xCFFF }, 1);
+			int top = 0;
+			for (int i = 0; i < 1000; i++)
+			{
+				chip.Tick();
+				top = System.Math.Max(top, this[0x46]);
+			}
+			Assert.Equal(100, top);
+
+			// Timer 1 phase and frequency correct with OCR1A = 100 as top, written while the
+			// count is 0: it counts to 100. ICNC1 and ICES1 are set: a rise of PB0 is captured.
+			// A reset clears the buffered OCR1A.
+			chip = new ATMega328();
+			RunWithVectors(new ushort[] { 0xE0F0, 0xE6E4, 0x93F0, 0x0089, 0x93E0, 0x0088, 0xE0E1, 0x93E0, 0x0080, 0xEDE1, 0x93E0, 0x0081, 0xCFFF }, 21);
+			top = 0;
+			for (int i = 0; i < 1000; i++)
+			{
+				chip.Tick();
+				top = System.Math.Max(top, this[0x85] << 8 | this[0x84]);
+			}
+			Assert.Equal(100, top);
+			ChipPin("PB0").Voltage = 5.0;
+			Tick(20);
+			Assert.True((this[0x36] & 0x20) != 0, "ICF1");
+			chip.Reset();
+			Assert.Equal(0, this[0x88]);
+		}
+
+		[Fact]
+		public void Timer2KeepsItsPrescaleAfterAChangeAndCountsRisingEdgesOfTosc1()
+		{
+			// clk/1 for a while, then clk/8 with the overflow interrupt (vector 9).
+			RunWithVectors(new ushort[] { 0xE0E1, 0x93E0, 0x00B1, 0xE6A4, 0x95AA, 0xF7F1, 0xE0E2, 0x93E0, 0x00B1, 0xE0E1, 0x93E0, 0x0070, 0x9478, 0xCFFF }, 10000);
+			Assert.InRange(this[9], 4, 5);
+
+			// ASSR = EXCLK | AS2, TCCR2B = 1; ten clock cycles on TOSC1 (PB6).
+			chip = new ATMega328();
+			RunWithVectors(new ushort[] { 0xE6E0, 0x93E0, 0x00B6, 0xE0E1, 0x93E0, 0x00B1, 0xCFFF }, 20);
+			for (int i = 0; i < 10; i++)
+			{
+				ChipPin("PB6").Voltage = 5.0;
+				ChipPin("PB6").Voltage = 0.0;
+			}
+			Assert.Equal(10, this[0xB2]);
+		}
+
+		[Fact]
 		public void AnalogInputsAreConvertedAndCompared()
 		{
 			ChipPin("PC0").Voltage = 2.5;
@@ -125,6 +199,12 @@ namespace Tests
 			Assert.Equal(1023, this[29] << 8 | this[28]);
 			Assert.Equal(1, this[23]);
 			Assert.True((this[31] & 0x20) != 0);
+
+			// ADC on at clk/128, a delay, then channel 6 (no pin: 0) at clk/2; R28 = 1 at the end.
+			chip = new ATMega328();
+			RunWithVectors(new ushort[] { 0xE8E7, 0x93E0, 0x007A, 0xE1AE, 0x95AA, 0xF7F1, 0xE4E6, 0x93E0, 0x007C, 0xECE1, 0x93E0, 0x007A, 0x91E0, 0x007A, 0xFDE6, 0xCFFC, 0x91A0, 0x0078, 0x91B0, 0x0079, 0xE0C1, 0xCFFF }, 1000);
+			Assert.Equal(1, this[28]);
+			Assert.Equal(0, this[27] << 8 | this[26]);
 		}
 
 		[Fact]
@@ -150,6 +230,15 @@ namespace Tests
 			Assert.True(waiting);
 			Assert.Equal(0x5A, data);
 			Assert.Equal(54, PC);
+
+			// SPI slave: SPCR = SPE, SPDR = 0x3C; the host clocks 0x99 in and gets 0x3C.
+			chip = new ATMega328();
+			spi = (SPI)Devices[DeviceManager.Devices.SPI];
+			Run(new ushort[] { 0xE4E0, 0xBDEC, 0xE3EC, 0xBDEE, 0xCFFF }, 10);
+			spi.AddInterfaceByte(0x99);
+			Assert.True(spi.InterfaceClock());
+			Assert.Equal(new byte[] { 0x3C }, spi.GetInterfaceInBytes().ToArray());
+			Assert.Equal(0x99, this[0x4E]);
 		}
 
 		[Fact]
@@ -168,6 +257,11 @@ namespace Tests
 			RunWithVectors(new ushort[] { 0xE0E1, 0x93E0, 0x006E, 0xBFE3, 0xE0E2, 0xBDE5, 0x9478, 0x9588, 0x95A3, 0xCFFD }, 7000);
 			Assert.Equal(3, this[16]);
 			Assert.Equal(3, this[26]);
+
+			// The timed brown-out disable: MCUCR = BODS | BODSE, then BODS alone; IN R26, MCUCR.
+			chip = new ATMega328();
+			Run(new ushort[] { 0xE6E0, 0xBFE5, 0xE4E0, 0xBFE5, 0xB7A5, 0xCFFF }, 10);
+			Assert.True((this[26] & 0x40) != 0, "BODS");
 		}
 	}
 }

@@ -125,6 +125,12 @@ namespace ATMega
                     // Required by data sheet
                     ADENTurnedOn = true;
                 }
+                // Turning the ADC off ends a conversion in progress.
+                if (content == false)
+                {
+                    awaitingConversion = false;
+                    BitField.Clear(ref ADCSRA, ADSC);
+                }
                 BitField.Set(ref ADCSRA, ADEN, content);
             });
             f.getRegister(0x7A).registerBitReadHandler(ADSC, () => BitField.Get(ADCSRA, ADSC));
@@ -155,7 +161,7 @@ namespace ATMega
             f.getRegister(0x7B).registerBitReadHandler(ADTS0, () => BitField.Get(ADCSRB, ADTS0));
             f.getRegister(0x7B).registerBitWriteHandler(ADTS0, content => BitField.Set(ref ADCSRB, ADTS0, content));
             // DIDR0
-            f.getRegister(0x7E).makeReadWriteRegister(() => DIDR0, 0b_0001_1111, content => { DIDR0 = content; }, 0b_0001_1111);
+            f.getRegister(0x7E).makeReadWriteRegister(() => DIDR0, 0b_0011_1111, content => { DIDR0 = content; }, 0b_0011_1111);
             // PRR
             f.getRegister(0x64).registerBitReadHandler(PRADC, () => BitField.Get(PRR, PRADC));
             f.getRegister(0x64).registerBitWriteHandler(PRADC, content => BitField.Set(ref PRR, PRADC, content));
@@ -183,27 +189,26 @@ namespace ATMega
             {
                 case 0:
                 case 1:
-                    // The count is compared for equality. If ADPS is lowered while the counter is
-                    // already past the new limit, it never matches again until the int wraps.
-                    if (prescalerCount != 2) return;
+                    // A count already past a lowered limit fires on the next tick.
+                    if (prescalerCount < 2) return;
                     break;
                 case 2:
-                    if (prescalerCount != 4) return;
+                    if (prescalerCount < 4) return;
                     break;
                 case 3:
-                    if (prescalerCount != 8) return;
+                    if (prescalerCount < 8) return;
                     break;
                 case 4:
-                    if (prescalerCount != 16) return;
+                    if (prescalerCount < 16) return;
                     break;
                 case 5:
-                    if (prescalerCount != 32) return;
+                    if (prescalerCount < 32) return;
                     break;
                 case 6:
-                    if (prescalerCount != 64) return;
+                    if (prescalerCount < 64) return;
                     break;
                 case 7:
-                    if (prescalerCount != 128) return;
+                    if (prescalerCount < 128) return;
                     break;
             }
             prescalerCount = 0;
@@ -305,10 +310,6 @@ namespace ATMega
                         case 0x03:
                         case 0x04:
                         case 0x05:
-                        case 0x06:
-                        case 0x07:
-                            // The switch admits channels 6 and 7, but ADCPins holds only six
-                            // entries. Channels 6 and 7 therefore index past the end of the array.
                             MuxVal = (float)pins.GetVoltage(ADCPins[ADMUX & 0b_0000_1111]);
                             break;
                         case 0x08:
@@ -322,6 +323,7 @@ namespace ATMega
                         case 0x0F:
                             MuxVal = 0.0F;
                             break;
+                        // Channels 6 and 7 have no pin in this package and read 0 V.
                         default:
                             MuxVal = 0.0F;
                             break;
@@ -380,10 +382,11 @@ namespace ATMega
             }
         }
         /// <summary>
-        /// PRR and the internal conversion state are left as they were.
+        /// PRR is left as it was; a conversion in progress ends.
         /// </summary>
         public override void Reset()
         {
+            awaitingConversion = false;
             ADMUX = 0x00;
             ADCSRA = 0x00;
             ADCL = 0x00;

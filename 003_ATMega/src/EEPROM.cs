@@ -220,7 +220,7 @@ namespace ATMega
                             write = 0xff;
                             break;
                         case ProgrammingMode.WRITE_ONLY:
-                            write = WriteOnlyValue(Memory[address % MEMORY_SIZE], EEDR);
+                            write = WriteOnlyValue(ReadAddress(address), EEDR);
                             break;
                         case ProgrammingMode.UNDEFINED:
                             // UNDEFINED leaves write at 0, so this mode stores zero.

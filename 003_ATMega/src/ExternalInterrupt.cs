@@ -301,10 +301,10 @@ namespace ATMega
         /// </summary>
         public override void Tick()
         {
-            // Get the initial state of INT and check whether there is need for interrupt generation
-            // at the first iteration if it's not fetched yet.
-            if (!INT0_value.HasValue) INT0_value = pins[ATMegaPins.Pins.PD2];
-            if (!INT1_value.HasValue) INT1_value = pins[ATMegaPins.Pins.PD3];
+            // Get the state of INT on every tick, whatever the sense, so a switch to low-level
+            // sense sees a pin that went low before.
+            INT0_value = pins[ATMegaPins.Pins.PD2];
+            INT1_value = pins[ATMegaPins.Pins.PD3];
             // The early return skips the work when no pin changed and no low-level sense is
             // active; a low level has to be re-checked every tick because it raises the flag again
             // while the pin stays low.

@@ -14,7 +14,7 @@ namespace ATMega {
         {
             get
             {
-                return 0xFE07;
+                return 0xFE0F;
             }
         }
 

@@ -262,8 +262,8 @@ namespace ATMega
             MCUCRRegister.registerBitReadHandler(IVCE, () => BitField.Get(MCUCR, IVCE));
             MCUCRRegister.registerBitWriteHandler(IVCE, (bool value) =>
             {
-                // Every write to IVCE, whether 0 or 1, reopens the four-tick window.
-                tickCount = 4;
+                // Only writing IVCE as 1 opens the four-tick window.
+                if (value) tickCount = 4;
                 BitField.Set(ref MCUCR, IVCE, value);
             });
 

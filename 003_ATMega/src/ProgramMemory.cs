@@ -99,7 +99,8 @@ namespace ATMega
 
             System.Console.WriteLine("emulare: Loading hex image {0}", filename);
             string line;
-            StreamReader sr = new StreamReader(filename);
+            // Disposed however the load ends, a bad record included.
+            using StreamReader sr = new StreamReader(filename);
 
             line = sr.ReadLine();
 
@@ -167,8 +168,6 @@ namespace ATMega
                 }
                 line = sr.ReadLine();
             }
-
-            sr.Dispose();
         }
 
         // load a file
@@ -181,14 +180,14 @@ namespace ATMega
             int reclen;
 
            
-            StreamReader sr = new StreamReader(filename);
+            using StreamReader sr = new StreamReader(filename);
 
             line = sr.ReadLine();
 
             // A file counts as Intel HEX only if its first line starts with a colon and is exactly
             // 11 + 2*reclen characters long, for example 43 characters for a 16-byte record;
-            // anything else loads as raw binary.
-            if (line.Substring(0,1) == ":")
+            // anything else, an empty file or first line included, loads as raw binary.
+            if (line != null && line.StartsWith(":"))
             {
                 reclen = int.Parse(line.Substring(1, 2), NumberStyles.AllowHexSpecifier);
 

@@ -93,9 +93,10 @@ namespace ATMega
                 {
                     // Dequeue throws InvalidOperationException when interface_out is empty, so a
                     // byte must be queued with AddInterfaceByte before clocking.
+                    byte sent = this.SPDR;
                     this.SPDR = this.interface_out.Dequeue();
-                    // The received byte is copied to interface_in as well as kept in SPDR.
-                    this.interface_in.Enqueue(this.SPDR);
+                    // The byte that left SPDR goes to interface_in; the received one stays in SPDR.
+                    this.interface_in.Enqueue(sent);
                     emulare.BitField.Set(ref this.SPSR, SPIF);
                 }
                 else
@@ -164,13 +165,16 @@ namespace ATMega
             f.getRegister(78).makeReadWriteRegister(
                 delegate()
                 {
+                    // Each status read clears its flag once.
                     if (this.readWhileSPIFIsSet)
                     {
                         emulare.BitField.Clear(ref this.SPSR, SPIF);
+                        this.readWhileSPIFIsSet = false;
                     }
                     if (this.readWhileWCOLIsSet)
                     {
                         emulare.BitField.Clear(ref this.SPSR, WCOL);
+                        this.readWhileWCOLIsSet = false;
                     }
                     return this.SPDR;
                 },
@@ -181,10 +185,12 @@ namespace ATMega
                     if (readWhileSPIFIsSet)
                     {
                         emulare.BitField.Clear(ref this.SPSR, SPIF);
+                        readWhileSPIFIsSet = false;
                     }
                     if (readWhileWCOLIsSet)
                     {
                         emulare.BitField.Clear(ref this.SPSR, WCOL);
+                        readWhileWCOLIsSet = false;
                     }
                     SPDR = content;
 

@@ -130,10 +130,11 @@ namespace ATMega
                     {
                         if (seq == BODSSequence.AWAITING_ON_OFF)
                         {
-                            // Finishes the second step when BODS came earlier; the BODS handler
-                            // itself does not act on a 0 write.
+                            // Finishes the second step, setting BODS, when BODS came earlier; the
+                            // BODS handler itself does not act on a 0 write.
                             if (tempBODS)
                             {
+                                BitField.Set(ref MCUCR, BODS);
                                 tickCount = 3;
                                 seq = BODSSequence.AWAITING_OFF_OFF;
                             }
@@ -223,6 +224,7 @@ namespace ATMega
                     BitField.Clear(ref MCUCR, BODS);
                     BitField.Clear(ref MCUCR, BODSE);
                     seq = SleepMode.BODSSequence.AWAITING_ON_ON;
+                    tempBODS = false;
                 }
             }
 

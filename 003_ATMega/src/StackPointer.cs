@@ -12,7 +12,7 @@ namespace ATMega
 /// </summary>
 public class StackPointer : AVRDevice
 {
-	private byte SPH = 0x3;
+	private byte SPH = 0x8;
 	private byte SPL = 0xff;
 	public StackPointer(DeviceManager deviceManager, RegisterFile file,
 	                    ClockSource clockSource)
@@ -28,12 +28,12 @@ public class StackPointer : AVRDevice
 	}
 	
 	/// <summary>
-	/// Reset sets the pointer to 0x0300, with the high byte 3 and the low byte 0.
+	/// Reset sets the pointer to the top of the SRAM, 0x08FF.
 	/// </summary>
 	public override void Reset()
 	{
-		SPH = 0x3;
-		SPL = 0x0;
+		SPH = 0x8;
+		SPL = 0xff;
 	}
 }
 }

@@ -259,12 +259,13 @@ namespace ATMega
             if (BitField.Get(TCCR1B, 7))
             {
                 if (sameCounter == 4) { currentPinExpectation = current; sameCounter = 1; }
-                else
+                else if (current != currentPinExpectation)
                 {
-                    // A mismatch resets the run to 0, so it needs four more equal samples to reach
-                    // 4.
-                    sameCounter = current != currentPinExpectation ? 0 : ++sameCounter;
+                    // A mismatch starts a new run at the new level, so four equal samples reach 4.
+                    currentPinExpectation = current;
+                    sameCounter = 1;
                 }
+                else ++sameCounter;
                 if (sameCounter != 4) return;
             }
 
@@ -401,6 +402,8 @@ namespace ATMega
             OCR1B = 0;
             ICR1 = 0;
             TEMP = 0;
+            OCR1A_DB = 0;
+            OCR1B_DB = 0;
         }
 
         private byte Read_TCCR1A()

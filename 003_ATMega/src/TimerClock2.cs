@@ -157,7 +157,8 @@ namespace ATMega
            for (int i = 0; i < 4; i++)
            {
                f.getRegister(0xB1).registerBitReadHandler(i, (bit) => { return BitField.Get(TCCR2B, bit); });
-               f.getRegister(0xB1).registerBitWriteHandler(i, (bit, value) => { BitField.Set(ref TCCR2B, bit, value); });
+               // A write of the clock select restarts the prescaler, as in timers 0 and 1.
+               f.getRegister(0xB1).registerBitWriteHandler(i, (bit, value) => { BitField.Set(ref TCCR2B, bit, value); if (bit < 3) tickCounter = 0xffff; });
            }
 
             // CPU writes to 0x0B3 and 0x0B4 land in the double buffers; the waveform builder
@@ -377,6 +378,11 @@ namespace ATMega
             if (!BitField.Get(ASSR, EXCLK))
                 return;
 
+            // the timer counts the rising edges only
+            //
+            if (after != emulare.PowerLevel.High)
+                return;
+
             // do a timer tick
             //
             TimerTick();
@@ -427,7 +433,7 @@ namespace ATMega
             }
 
             // The decrement also runs for select 1, so tickCounter keeps falling there; a later switch
-            // to a prescaler begins with whatever value is left.
+            // to a prescaler is a clock-select write, which reloads it.
             tickCounter--;
         }
     }

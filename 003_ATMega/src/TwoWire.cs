@@ -296,8 +296,8 @@ namespace ATMega
 			},
 			(content) =>
 			{
-				// A TWDR write while TWINT is clear sets TWWC, but TWDR is still overwritten
-				// below.
+				// A TWDR write while TWINT is clear sets TWWC and is ignored, so the byte in
+				// transfer stays.
 				if (!BitField.Get(TWCR, TWINT))
 				{
 					BitField.Set(ref TWCR, TWWC);
@@ -305,9 +305,9 @@ namespace ATMega
 				else
 				{
 					BitField.Clear(ref TWCR, TWWC);
-				}
 
-				TWDR = content;
+					TWDR = content;
+				}
 			});
 
 			// TWAR

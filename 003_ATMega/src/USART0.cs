@@ -155,6 +155,8 @@ namespace ATMega
 			try
 			{
 				serialport = new SerialPort("COM7", 9600, Parity.None, 8, StopBits.One);
+				// One char per byte both ways (the default ASCII turns bytes from 0x80 into '?').
+				serialport.Encoding = System.Text.Encoding.GetEncoding(28591);
 				
 				serialport.DataReceived += SerialDataReceived;
 				serialport.Close();
@@ -321,6 +323,7 @@ namespace ATMega
 				}
 				
 				serialport = new SerialPort(port, 9600, Parity.None, 8, StopBits.One);
+				serialport.Encoding = System.Text.Encoding.GetEncoding(28591);
 				serialport.DataReceived += SerialDataReceived;
 
 				serialport.Open();
@@ -363,7 +366,10 @@ namespace ATMega
 				catch {}
 			}
 			
-			incommingData.Clear();
+			lock(this)
+			{
+				incommingData.Clear();
+			}
 			
 			UCSR0A = (1 << 5);
 			UCSR0B = 0;
@@ -440,11 +446,14 @@ namespace ATMega
 		/// </summary>
 		public void AddUserData(ushort[] s)
 		{
-			for(int i = 0; i < s.Length; i++)
+			lock(this)
 			{
-				incommingData.Enqueue((byte)s[i]);
+				for(int i = 0; i < s.Length; i++)
+				{
+					incommingData.Enqueue((byte)s[i]);
+				}
+				BitField.Set(ref UCSR0A, RXC0);
 			}
-			BitField.Set(ref UCSR0A, RXC0);
 		}
 		/// <summary>
 		/// In 9-bit mode the byte is popped when RXB80 is read instead, so RXB80 must be read
@@ -575,8 +584,11 @@ namespace ATMega
 			BitField.Set(ref UCSR0B, RXEN0, value);
 			if(!value)
 			{
-				BitField.Set(ref UCSR0A, RXC0, false);
-				incommingData.Clear();
+				lock(this)
+				{
+					BitField.Set(ref UCSR0A, RXC0, false);
+					incommingData.Clear();
+				}
 			}
 		}
 

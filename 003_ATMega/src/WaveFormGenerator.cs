@@ -277,8 +277,9 @@ namespace ATMega
                 emulare.BitField.Clear(ref TCCR1C, 6);
             }
 
-            // Only channel A acts on the TOP match here; OC1B changes only through FOC1B.
-            if (TCNT == TOP)
+            // Each channel acts on a match with its own compare register, whichever register is
+            // TOP.
+            if (TCNT == OCR1A)
             {
                 switch ((CompareOutputMode)GetCompareOutPutMatchA(TCCR1A))
                 {
@@ -298,6 +299,29 @@ namespace ATMega
                     case CompareOutputMode.SET:
                         OC1A = emulare.PowerLevel.High;
                         OC1AChanged = true;
+                        break;
+                }
+            }
+            if (TCNT == OCR1B)
+            {
+                switch ((CompareOutputMode)GetCompareOutPutMatchB(TCCR1A))
+                {
+                    case CompareOutputMode.DISCONNECTED:
+                        break;
+                    case CompareOutputMode.TOGGLE:
+                        if (OC1B == emulare.PowerLevel.High)
+                            OC1B = emulare.PowerLevel.Low;
+                        else if (OC1B == emulare.PowerLevel.Low)
+                            OC1B = emulare.PowerLevel.High;
+                        OC1BChanged = true;
+                        break;
+                    case CompareOutputMode.CLEAR:
+                        OC1B = emulare.PowerLevel.Low;
+                        OC1BChanged = true;
+                        break;
+                    case CompareOutputMode.SET:
+                        OC1B = emulare.PowerLevel.High;
+                        OC1BChanged = true;
                         break;
                 }
             }
@@ -611,7 +635,7 @@ namespace ATMega
 
     /// <summary>
     /// Phase- and frequency-correct PWM counts the same dual slope. It differs from phase-correct
-    /// only in that the compare registers are never reloaded from the buffered values here.
+    /// only in that the compare registers are reloaded from the buffered values at BOTTOM alone.
     /// </summary>
     class PhaseFrequencyCorrectPWMFormGenerator1 : WaveFormGenerator1
     {
@@ -644,6 +668,12 @@ namespace ATMega
                 case TimerClock1.WGMode.PWM_PHASE_FREQUENCY_CORRECT_OCR:
                     TOP = OCR1A;
                     break;
+            }
+
+            if (TCNT == 0)
+            {
+                OCR1A = OCR1A_DB;
+                OCR1B = OCR1B_DB;
             }
 
             // Unlike the other modes, FOC1A and FOC1B are not handled here.

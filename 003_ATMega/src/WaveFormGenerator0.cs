@@ -189,8 +189,7 @@ namespace ATMega
                 BitField.Clear(ref TCCR0B, 6);
             }
 
-            // Only channel A is checked against a match here; channel B reacts only to its force
-            // strobe.
+            // Each channel acts on a match with its own compare register.
             if (TCNT0 == OCR0A)
             {
                 switch ((CompareOutputMode)GetCompareOutPutMatchA(TCCR0A))
@@ -202,6 +201,19 @@ namespace ATMega
                                                    break;
                     case CompareOutputMode.CLEAR: OC0A = PowerLevel.LOW; OC0AChanged = true; break;
                     case CompareOutputMode.SET: OC0A = PowerLevel.HIGH; OC0AChanged = true; break;
+                }
+            }
+            if (TCNT0 == OCR0B)
+            {
+                switch ((CompareOutputMode)GetCompareOutPutMatchB(TCCR0A))
+                {
+                    case CompareOutputMode.DISCONNECTED: break;
+                    case CompareOutputMode.TOGGLE: if (OC0B == PowerLevel.HIGH) OC0B = PowerLevel.LOW;
+                                                   else if (OC0B == PowerLevel.LOW) OC0B = PowerLevel.HIGH;
+                                                   OC0BChanged = true;
+                                                   break;
+                    case CompareOutputMode.CLEAR: OC0B = PowerLevel.LOW; OC0BChanged = true; break;
+                    case CompareOutputMode.SET: OC0B = PowerLevel.HIGH; OC0BChanged = true; break;
                 }
             }
         }
@@ -346,11 +358,13 @@ namespace ATMega
             byte top;
             if (useRegister == true) top = OCR0A; else top = 0xFF;
 
-            // At top, turn and step down on this same tick, so top is held for a single tick.
+            // At top, turn and step down on this same tick, so top is held for a single tick. A
+            // top of 0 holds the counter at 0.
             if (TCNT0 == top)
             {
                 direction = Direction.DOWN;
-                TCNT0--;
+                if (top != 0)
+                    TCNT0--;
                 
                 // Compare values update only at top, so a period never uses two different values.
                 OCR0A = OCR0A_DB;

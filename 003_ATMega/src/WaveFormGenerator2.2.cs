@@ -278,6 +278,30 @@ namespace ATMega
                         break;
                 }
             }
+            // Channel B acts on its own match the same way.
+            if (TCNT2 == OCR2B)
+            {
+                switch ((CompareOutputMode)GetCompareOutPutMatchB(TCCR2A))
+                {
+                    case CompareOutputMode.DISCONNECTED:
+                        break;
+                    case CompareOutputMode.TOGGLE:
+                        if (OC2B == PowerLevel.HIGH)
+                            OC2B = PowerLevel.LOW;
+                        else if (OC2B == PowerLevel.LOW)
+                            OC2B = PowerLevel.HIGH;
+                        OC2BChanged = true;
+                        break;
+                    case CompareOutputMode.CLEAR:
+                        OC2B = PowerLevel.LOW;
+                        OC2BChanged = true;
+                        break;
+                    case CompareOutputMode.SET:
+                        OC2B = PowerLevel.HIGH;
+                        OC2BChanged = true;
+                        break;
+                }
+            }
         }
     }
 

@@ -47,7 +47,9 @@ namespace ATMega.Display
 		{
 			// Each refresh redraws from the image already scaled to the box, so the size stays at
 			// the box size.
+			Image previous = pbInputMux.Image;
 			pbInputMux.Image = this.resizeImage(pbInputMux.Image, pbInputMux.Width, pbInputMux.Height);
+			previous.Dispose();
 
 			// take snapshot
 			bool wasRunning = BoardCrystal.Instance().halt();
@@ -339,6 +341,7 @@ namespace ATMega.Display
 						pbConnected8.Hide();
 						pbConnected9.Hide();
 						pbConnected10.Hide();
+						pbConnected11.Hide();
 					}
 					if (pbConnected1.Visible)
 					{
@@ -364,6 +367,7 @@ namespace ATMega.Display
 						pbConnected8.Hide();
 						pbConnected9.Hide();
 						pbConnected10.Hide();
+						pbConnected11.Hide();
 					}
 					if (pbConnected3.Visible)
 					{
@@ -389,6 +393,7 @@ namespace ATMega.Display
 						pbConnected8.Hide();
 						pbConnected9.Hide();
 						pbConnected10.Hide();
+						pbConnected11.Hide();
 					}
 					if (pbConnected2.Visible)
 					{
