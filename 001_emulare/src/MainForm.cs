@@ -73,6 +73,8 @@ namespace emulare
 			MainMenuStrip = menu;
 
 			diag.AreaChanged += delegate(object sender, AreaChangedEventArgs e) { diag.Size = new Size(e.Width, e.Height); };
+			// A press on the diagram gives it the keys (Delete, Enter, Escape); Mono does not.
+			diag.MouseDown += delegate { diag.Focus(); };
 			diag.LineConnected += delegate(object sender, LineConnectedEventArgs e) { board.ConnectPins(e.Object1, e.SnapPoint1, e.Object2, e.SnapPoint2); };
 			diag.LineDisconnected += delegate(object sender, LineDisconnectedEventArgs e) { board.DisconnectPins(e.Object1, e.SnapPoint1, e.Object2, e.SnapPoint2); };
 			diag.ObjectDeleted += ObjectDeleted;
