@@ -364,10 +364,7 @@ namespace ATMega
 					serialport.Open();
 				}
 				catch {}
-			}
 			
-			lock(this)
-			{
 				incommingData.Clear();
 			}
 			
