@@ -322,7 +322,6 @@ namespace ATMega
             switch ((EICRA >> 0) & 0x03)
             {
                 case (int)SenseControl.LEVEL_LOW:
-                    INT0_value = pins[ATMegaPins.Pins.PD2];
                     // A low level requests the interrupt only while it is enabled; the flag is
                     // never latched, so a masked low level leaves nothing behind.
                     BitField.Set(ref EIFR, INTF0, INT0_value == PowerLevel.Low && BitField.Get(EIMSK, INT0));
@@ -360,7 +359,6 @@ namespace ATMega
             switch ((EICRA >> 2) & 0x03)
             {
                 case (int)SenseControl.LEVEL_LOW:
-                    INT1_value = pins[ATMegaPins.Pins.PD3];
                     // A low level requests the interrupt only while it is enabled; the flag is
                     // never latched, so a masked low level leaves nothing behind.
                     BitField.Set(ref EIFR, INTF1, INT1_value == PowerLevel.Low && BitField.Get(EIMSK, INT1));
